@@ -1,0 +1,6 @@
+/// <summary>
+/// Menu with no behaviour beyond AnimationMenuBase.
+/// </summary>
+public class DragonHeartMenu : AnimationMenuBase
+{
+}

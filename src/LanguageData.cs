@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Newtonsoft.Json;
+
+public class LanguageData
+{
+    public string Locale = string.Empty;
+    public Dictionary<string, string> Datas = new Dictionary<string, string>();
+
+    public LanguageData()
+    {
+    }
+
+    public string Add(string content)
+    {
+        string result = string.Empty;
+
+        return result;
+    }
+
+    public void Clear()
+    {
+        Datas.Clear();
+    }
+
+    public string FindValue(string key)
+    {
+        string str = string.Empty;
+        if (Datas.TryGetValue(key, out str))
+        {
+            return str;
+        }
+
+        return key;
+    }
+
+    public string FindKey(string value)
+    {
+        return value;
+    }
+
+    public string ToCSV()
+    {
+        string result = string.Empty;
+
+        foreach (var pair in Datas)
+        {
+            result += string.Format("{0},{1}\n", pair.Key, pair.Value);
+        }
+
+        return result;
+    }
+
+    public void LoadDataFromCSV(string csv)
+    {
+        string json = "{";
+
+        string[] lines = csv.Split('\n');
+        foreach (var line in lines)
+        {
+            string[] items = line.Split(',');
+            if (items.Length == 2)
+            {
+                json += string.Format("\"{0}\":\"{1}\",", items[0].Trim(), items[1].Trim());
+            }
+        }
+
+        json = json.TrimEnd(',') + "}";
+        Datas = JsonConvert.DeserializeObject<Dictionary<string, string>>(json);
+    }
+
+    public string ToJSON()
+    {
+        return JsonConvert.SerializeObject(this);
+    }
+}
