@@ -13,7 +13,7 @@ public class AreaMapScript : GameBehaviour
 		imgPanel = FindComponentInChild<Transform> ("ImagePanel");
 
 		// Runs in Awake, so mapnum must already be set on the prefab or in the scene.
-		Dictionary<int, fmDataExplore> source = Singleton<DataTable>.instance.Table.Find<fmDataExplore> (eFmDataType.Explore);
+		Dictionary<int, fmDataExplore> source = Singleton<DataTable>.instance.Table.Find<fmDataExplore> (eFmDataType.DATA_EXPLORE);
 		List<fmDataExplore> table = new List<fmDataExplore>();
 		foreach (var kv in source) {
 			table.Add(kv.Value);

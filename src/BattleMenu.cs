@@ -495,7 +495,7 @@ public class BattleMenu : AnimationMenuBase
 
                 // Finds the explore entry linked to this area and unlocks its next map. The
                 // message is shown only for codes above 1000 that were not already open.
-                Dictionary<int, fmDataExplore> dic = DataTable.instance.Table.Find<fmDataExplore>(eFmDataType.Explore);
+                Dictionary<int, fmDataExplore> dic = DataTable.instance.Table.Find<fmDataExplore>(eFmDataType.DATA_EXPLORE);
                 var elements = new List<KeyValuePair<int, fmDataExplore>>(dic);
                 KeyValuePair<int, fmDataExplore> table = elements.Find(r => r.Value.m_nLinkCode == data.areaCode);
                 int next = table.Value.m_nNextCode;
@@ -517,7 +517,7 @@ public class BattleMenu : AnimationMenuBase
                 };
 
                 Global.instance.SetData(recvPacket.m_rdLordInfo);
-                MissionChecker.instance.Hash(eMission.ExploreClear, data.areaCode, eMission.BattleVictory, recvPacket.m_items.Count);
+                MissionChecker.instance.Hash(eMission.ExploreClear, data.areaCode, eMission.LOOT_ITEM, recvPacket.m_items.Count);
 
                 Immortal<AdsHelper>.instance.m_bUnitedAds = true;
                 Global.instance.BattleResult(eTutorialGuide.ExploreVictory);
@@ -553,7 +553,7 @@ public class BattleMenu : AnimationMenuBase
                 };
 
                 Global.instance.SetData(recvPacket.m_rdLordInfo);
-                MissionChecker.instance.Hash(eMission.MazeClear, 0, eMission.BattleVictory, recvPacket.m_items.Count);
+                MissionChecker.instance.Hash(eMission.MazeClear, 0, eMission.LOOT_ITEM, recvPacket.m_items.Count);
 
                 Immortal<AdsHelper>.instance.m_bUnitedAds = true;
                 Global.instance.BattleResult(eTutorialGuide.MazeVictory);
@@ -589,7 +589,7 @@ public class BattleMenu : AnimationMenuBase
                 };
 
                 Global.instance.SetData(recvPacket.m_rdLordInfo);
-                MissionChecker.instance.Hash(eMission.TombClear, 0, eMission.BattleVictory, recvPacket.m_items.Count);
+                MissionChecker.instance.Hash(eMission.TombClear, 0, eMission.LOOT_ITEM, recvPacket.m_items.Count);
 
                 Immortal<AdsHelper>.instance.m_bUnitedAds = true;
                 Global.instance.BattleResult(eTutorialGuide.LairVictory);
@@ -669,7 +669,7 @@ public class BattleMenu : AnimationMenuBase
 
                 Global.instance.UpdateInDunState(recvPacket.m_rdInDun);
                 Global.instance.SetData(recvPacket.m_rdLordInfo);
-                MissionChecker.instance.Hash(eMission.DungeonClear, 0, eMission.BattleVictory, recvPacket.m_items.Count);
+                MissionChecker.instance.Hash(eMission.DungeonClear, 0, eMission.LOOT_ITEM, recvPacket.m_items.Count);
 
                 Immortal<AdsHelper>.instance.m_bUnitedAds = true;
                 Global.instance.BattleResult(eTutorialGuide.DungeonVictory);

@@ -86,11 +86,11 @@ public class EnchantOptionListPicker : Singleton<EnchantOptionListPicker> {
 	/// from the data table, without duplicates, in table order.
 	/// </summary>
 	private List<eOption> GetBaseOptions(eParts part) {
-		if (part == eParts.weapon) {
+		if (part == eParts.WEAPON) {
 			return new List<eOption>(){
-				eOption.pierce,
-				eOption.magichit,
-				eOption.Multiple,
+				eOption.MythicElement_Fire,
+				eOption.MythicElement_Water,
+				eOption.MythicElement_Wind,
 				eOption.leadership,
 			};
 		}

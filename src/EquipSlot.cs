@@ -36,7 +36,7 @@ public class EquipSlot : GameBehaviour {
             imgThumb.sprite = Singleton<SpriteManager>.instance.GetUISprite(item.GetImageName());
             imgThumb.color = Color.white;
     
-            ancientFrame.gameObject.SetActive(item.Beyond != eBeyond.Normal);
+            ancientFrame.gameObject.SetActive(item.Beyond != eBeyond.NONE);
 
             // Beyond values other than ANCIENT or MYTHIC keep the previous frame sprite.
             switch (item.Beyond) {

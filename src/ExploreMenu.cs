@@ -62,7 +62,7 @@ public class ExploreMenu : AnimationMenuBase
     protected override void OnEnable() {
         base.OnEnable();        
 
-        var maps = Singleton<DataTable>.instance.Table.Find(eFmDataType.MAP_EXPLORE).Values.Cast<fmDataExplore>().ToList();
+        var maps = Singleton<DataTable>.instance.Table.Find(eFmDataType.DATA_EXPLORE).Values.Cast<fmDataExplore>().ToList();
          Singleton<Global>.instance.LoadRegionBattleRound(maps);
 
         textExploreLevel.text = Singleton<LanguageManager>.instance.Get(Singleton<DataTable>.instance.Table.Find<fmDataMap>(curMapNum).m_strNameCode);

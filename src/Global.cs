@@ -85,7 +85,7 @@ public class Global : Singleton<Global>
 //==================================================================
 // Constant
 //==================================================================
-	public int CurOS			{ get {return (Application.platform == RuntimePlatform.IPhonePlayer) ? (int)eOS.IOS : (int)eOS.ANDROID;} }
+	public int CurOS			{ get {return (Application.platform == RuntimePlatform.IPhonePlayer) ? (int)eAppOs.IOS : (int)eAppOs.ANDROID;} }
 	public string AppVersion	{ get {return APP_VERSION;} }
 	public string DpAppVersion	{ get {return DP_APP_VERSION;} }
 	public string TableVersion	{ get {return TABLE_VERSION;} }
@@ -110,7 +110,7 @@ public class Global : Singleton<Global>
 	public eElement LordElement	{
 		get {
 			// If no weapon is equipped, the element defaults to FIRE.
-			rdItem lordWeapon = ItemList.Find(r=>(r.Parts==eParts.weapon&&r.Equip==true));
+			rdItem lordWeapon = ItemList.Find(r=>(r.Parts==eParts.WEAPON&&r.Equip==true));
 			return (lordWeapon!=null)?lordWeapon.GetElement():eElement.FIRE;
 		}
 	}
@@ -423,7 +423,7 @@ public class Global : Singleton<Global>
 		MenuCtrl.ChangeMenu(name, parameter, clearHistory);
 	}
 
-	public void BackToMenu(String name, object parameter)	{
+	public void BackToMenu(String name, object parameter = null)	{
 		MenuCtrl.BackTo (name, parameter);
 	}
 }

@@ -83,7 +83,7 @@ public class Immortal<T> : MonoBehaviour where T : Immortal<T>
         {
             if (m_Instance != this)
             {
-                DestroyImmediate(gameObject);
+                DestroyImmediate(base.gameObject);
             }
         }
     }

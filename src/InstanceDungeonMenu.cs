@@ -32,7 +32,7 @@ public class InstanceDungeonMenu : GameBehaviour
 	{
 		base.Awake ();
 
-		var t = Singleton<DataTable>.instance.Table.Find<fmDataInDun> (eFmDataType.InDunDB);
+		var t = Singleton<DataTable>.instance.Table.Find<fmDataInDun> (eFmDataType.InDungeon);
 		_table = new List<fmDataInDun> ();
 		foreach (var table in t) {
 			_table.Add (table.Value);
@@ -292,7 +292,7 @@ public class InstanceDungeonMenu : GameBehaviour
 				if (result != null) {
 					var target = (InventoryMenuCraft.CraftTarget)result;
 					// Any target not marked Ancient is sent as a mythic request.
-					if( target.upto == eBeyond.Ancient )
+					if( target.upto == eBeyond.ANCIENT )
 						uptoAncient( target );
 					else
 						uptoMythic( target );

@@ -60,7 +60,7 @@ public class InventoryMenuCompose : InventoryMenuBase
 	protected override List<rdItem> GetFilteredItemList ()
 	{
 		// Lists unequipped items with no Beyond level, highest grade first, then highest level.
-		var list = Singleton<Global>.instance.ItemList.FindAll (r => r.Equip == false && r.Beyond == eBeyond.None);
+		var list = Singleton<Global>.instance.ItemList.FindAll (r => r.Equip == false && r.Beyond == eBeyond.NONE);
 		list.Sort ((f, n) => {
 			int comp = n.Grade.CompareTo(f.Grade);
 			if (comp != 0)
@@ -94,7 +94,7 @@ public class InventoryMenuCompose : InventoryMenuBase
 		int stone = 0;
 
 		if(selItems.Count > 0) {
-			if( selItems[0].Parts == eParts.Weapon) {
+			if( selItems[0].Parts == eParts.WEAPON) {
 				imgElement.enabled = true;
 				imgElement.sprite = selItems[0].GetElement().GetIcon();
 			}
@@ -106,7 +106,7 @@ public class InventoryMenuCompose : InventoryMenuBase
 			selItemFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite(string.Format("ui_slot_item_{0:D2}", ((int)selItems[0].Grade - 1) + 1));
 
             if (selItems.Count == 2) {
-				if( selItems[1].Parts == eParts.Weapon) {
+				if( selItems[1].Parts == eParts.WEAPON) {
 					imgElement2.enabled = true;
 					imgElement2.sprite = selItems[1].GetElement().GetIcon();
 				}
@@ -134,13 +134,13 @@ public class InventoryMenuCompose : InventoryMenuBase
 		}
 
 		composeGoldCost.InitUIData (new ObtainRewardTextItem.InitData () {
-			type = eReward.Gold,
+			type = eReward.GOLD,
 			value = gold,
 			curMenu = "InventoryMenuCompose"
 		});
 
 		composeStoneCost.InitUIData (new ObtainRewardTextItem.InitData () {
-			type = eReward.Stone,
+			type = eReward.magicStone,
 			value = stone,
 			curMenu = "InventoryMenuCompose"
 		});

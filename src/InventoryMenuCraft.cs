@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using fmCommon;
 using fmClient;
+using ExtensionMethods;
 
 /// <summary>
 /// Upgrade screen that takes a spare S-or-higher item to the ANCIENT tier and shows the fixed gold
@@ -43,7 +44,7 @@ public class InventoryMenuCraft : InventoryMenuBase
 	protected override List<rdItem> GetFilteredItemList()
 	{
 		// Only unequipped items not yet beyond NONE and of grade S or higher can be upgraded here.
-		var list = Singleton<Global>.instance.ItemList.FindAll(r => !r.Equip && r.Beyond == eBeyond.NONE && r.Grade >= eGrade.S);
+		var list = Singleton<Global>.instance.ItemList.FindAll(r => !r.Equip && r.Beyond == eBeyond.NONE && r.Grade >= eGrade.Epic);
 		// Sorts by grade, highest first, then by level, highest first, because the comparison runs
 		// n against f.
 		list.Sort((f,n) => {
@@ -97,7 +98,7 @@ public class InventoryMenuCraft : InventoryMenuBase
 			selItemFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite(string.Format("ui_slot_item_{0:D2}", (int)item.Grade+1));
 
 			costGold.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.GOLD, value = Formula.theFormula.NeedGoldUpToAncient, curMenu = "InventoryMenuCraft" });
-			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.STONE, value = Formula.theFormula.NeedStoneUpToAncient, curMenu = "InventoryMenuCraft" });
+			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.magicStone, value = Formula.theFormula.NeedStoneUpToAncient, curMenu = "InventoryMenuCraft" });
 		}
 		else
 		{
@@ -109,7 +110,7 @@ public class InventoryMenuCraft : InventoryMenuBase
 			// With nothing selected the cost rows are reset with no value set, which clears the
 			// previous item's cost.
 			costGold.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.GOLD, curMenu = "InventoryMenuCraft" });
-			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.STONE, curMenu = "InventoryMenuCraft" });
+			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.magicStone, curMenu = "InventoryMenuCraft" });
 		}
 	}
 

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using fmCommon;
 using fmClient;
+using ExtensionMethods;
 
 /// <summary>
 /// Crafting screen that turns an ANCIENT item into a MYTHIC one after the player picks a base
@@ -101,7 +102,7 @@ public class InventoryMenuCraftMythic : InventoryMenuBase
 			// The menu tag reuses "InventoryMenuCraft", the same string the plain upgrade screen
 			// passes.
 			costGold.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.GOLD, value = needGold, curMenu = "InventoryMenuCraft" });
-			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.STONE, value = needStone, curMenu = "InventoryMenuCraft" });
+			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.magicStone, value = needStone, curMenu = "InventoryMenuCraft" });
 			
 			// The list holds only ANCIENT items, so this normally resolves to "slot_ancient".
 			ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite(item.Beyond == eBeyond.ANCIENT ? "slot_ancient" : "slot_mythic");
@@ -114,7 +115,7 @@ public class InventoryMenuCraftMythic : InventoryMenuBase
 			selItemFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("ui_slot_item_01");
 
 			costGold.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.GOLD, value = needGold, curMenu = "InventoryMenuCraft" });
-			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.STONE, value = needStone, curMenu = "InventoryMenuCraft" });
+			costStone.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.magicStone, value = needStone, curMenu = "InventoryMenuCraft" });
 		}
 	}
 

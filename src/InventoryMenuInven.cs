@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using fmClient;
+using ExtensionMethods;
 using fmCommon;
 
 /// <summary>
@@ -13,7 +14,7 @@ public class InventoryMenuInven : InventoryMenuBase
 	/// Static, so the chosen batch-sell grade is kept across instances and across reopening the
 	/// menu.
 	/// </summary>
-	private static eGrade eBatchSelGrade = eGrade.D;
+	private static eGrade eBatchSelGrade = eGrade.Normal;
 
 	private Text textBatchSelGrade;
 	private Text textItemOwnCount;
@@ -35,7 +36,7 @@ public class InventoryMenuInven : InventoryMenuBase
 	{
 		base.OnEnable ();
 
-		textBatchSelGrade.text = string.Format("~<color={0}>{1}</color>", szDicGradeColor[eBatchSelGrade], eBatchSelGrade);
+		textBatchSelGrade.text = string.Format("~<color={0}>{1}</color>", fmCommonExtensions.szDicGradeColor[eBatchSelGrade], eBatchSelGrade);
 
 		int maxCount = Singleton<Global>.instance.GameConst.MaxHaveItemCnt;
 		int ownCount = Singleton<Global>.instance.ItemList.Count;
@@ -90,7 +91,7 @@ public class InventoryMenuInven : InventoryMenuBase
 			}
 
 			szItemName.text = item.GetNameString();
-			if(item.Parts == eParts.NEXUS)
+			if(item.Parts == eParts.WEAPON)
 			{
 				imgElement.enabled = true;
 				imgElement.sprite = item.GetElement().GetIcon();
@@ -174,7 +175,7 @@ public class InventoryMenuInven : InventoryMenuBase
 						// item is reselected.
 						BuildInven();
 
-						scrollList.SelectItem(item);
+						scrollList.SelectItem(item.Slot);
 					}
 				}
 			});
@@ -221,10 +222,10 @@ public class InventoryMenuInven : InventoryMenuBase
 	{
 		// Cycles through the grades from D up to SS, then wraps back to D.
 		eBatchSelGrade = eBatchSelGrade + 1;
-		if(eBatchSelGrade > eGrade.SS)
-			eBatchSelGrade = eGrade.D;
+		if(eBatchSelGrade > eGrade.Heroic)
+			eBatchSelGrade = eGrade.Normal;
 
-		textBatchSelGrade.text = string.Format("~<color={0}>{1}</color>", szDicGradeColor[eBatchSelGrade], eBatchSelGrade);
+		textBatchSelGrade.text = string.Format("~<color={0}>{1}</color>", fmCommonExtensions.szDicGradeColor[eBatchSelGrade], eBatchSelGrade);
 	}
 
 	public void OnClickBatchSell()
@@ -235,7 +236,7 @@ public class InventoryMenuInven : InventoryMenuBase
 		if(selItems.Count > 0)
 		{
 			var initData = new PopupManager.PopupWindowParams();
-			initData.contents = string.Format(Singleton<LanguageManager>.instance.Get("token35"), szDicGradeColor[eBatchSelGrade], eBatchSelGrade, selItems.Count);
+			initData.contents = string.Format(Singleton<LanguageManager>.instance.Get("token35"), fmCommonExtensions.szDicGradeColor[eBatchSelGrade], eBatchSelGrade, selItems.Count);
 			initData.onConfirmEvent = onConfirmBatchSell;
 			initData.confirmBtnText = Singleton<LanguageManager>.instance.Get("token22");
 			Immortal<PopupManager>.instance.Open("Prefabs/ConfirmMessagePopup", initData);
@@ -278,7 +279,7 @@ public class InventoryMenuInven : InventoryMenuBase
 
 				// Counted before selItems is cleared, so the mission receives the number of items
 				// sold.
-				Immortal<MissionChecker>.instance.Hash(eMission.ST_BREAK_ITEM_ANY, selItems.Count);
+				Immortal<MissionChecker>.instance.Hash(eMission.ITEM_SELL, selItems.Count);
 
 				UpdateSelItemDesc(null);
 				selItems.Clear();

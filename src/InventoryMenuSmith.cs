@@ -101,7 +101,7 @@ public class InventoryMenuSmith : InventoryMenuBase {
 			switch (item.Beyond)
 			{
 			case fmCommon.eBeyond.ANCIENT:ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("slot_ancient");break;
-			case fmCommon.eBeyond.MYTHRIL:ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("slot_mythic");break;
+			case fmCommon.eBeyond.MYTHIC:ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("slot_mythic");break;
 			}
 			if (item.Parts == fmCommon.eParts.WEAPON)
 			{
@@ -136,7 +136,7 @@ public class InventoryMenuSmith : InventoryMenuBase {
 			{
 				// Options at FIXED grade or above are shown as plain text and cannot be chosen for
 				// a re-roll.
-				if (opt.Grade < fmCommon.eOptionGrade.FIXED)
+				if (opt.Grade < fmCommon.eOptGrade.FIXED)
 				{
 					var initData = new RemeltItem.InitData();
 					initData.idx = opt.Index;

@@ -49,7 +49,7 @@ public class ItemListItem : GameBehaviour, IScrollListItem {
 		switch (item.Beyond)
 		{
 		case fmCommon.eBeyond.ANCIENT:ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("slot_ancient");break;
-		case fmCommon.eBeyond.MYTHRIL:ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("slot_mythic");break;
+		case fmCommon.eBeyond.MYTHIC:ancientFrame.sprite = Singleton<SpriteManager>.instance.GetUISprite("slot_mythic");break;
 		}
 
 		if (item.Parts == fmCommon.eParts.WEAPON) 

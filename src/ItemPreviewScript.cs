@@ -43,7 +43,7 @@ public class ItemPreviewScript : PopupWindow
 
         szItemName.text = item.GetNameString();
 
-        if (item.Parts == fmCommon.eParts.Element)
+        if (item.Parts == fmCommon.eParts.WEAPON)
         {
             imgElement.enabled = true;
             imgElement.sprite = item.GetElement().GetIcon();
@@ -66,14 +66,14 @@ public class ItemPreviewScript : PopupWindow
         selItemThumb.color = Color.white;
         selItemFrame.sprite = SpriteManager.instance.GetUISprite(string.Format("ui_slot_item_{0:D2}", (int)item.Grade));
 
-        ancientFrame.gameObject.SetActive(item.Beyond != fmCommon.eBeyond.None);
+        ancientFrame.gameObject.SetActive(item.Beyond != fmCommon.eBeyond.NONE);
 
         switch (item.Beyond)
         {
-            case fmCommon.eBeyond.Ancient:
+            case fmCommon.eBeyond.ANCIENT:
                 ancientFrame.sprite = SpriteManager.instance.GetUISprite("slot_ancient");
                 break;
-            case fmCommon.eBeyond.Mythic:
+            case fmCommon.eBeyond.MYTHIC:
                 ancientFrame.sprite = SpriteManager.instance.GetUISprite("slot_mythic");
                 break;
         }

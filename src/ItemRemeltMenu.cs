@@ -136,7 +136,7 @@ public class ItemRemeltMenu : AnimationMenuBase {
 					
 					// RemeltItem gets a string of the form "index:remelt:locked:text" here, unlike
 					// the InitData object used by the smith menu.
-					obj.SendMessage ("InitUIData", string.Format("{0}:{1}:{2}:{3}", opt.Index, opt.Remelt, isLimitedRemelt, opt.ToUIString()));
+					obj.SendMessage ("InitUIData", new RemeltItem.InitData() { idx = opt.Index, bRemelt = opt.Remelt, bLock = isLimitedRemelt, opt = opt.ToUIStringData() });
 					obj.GetComponent<Toggle> ().group = optionToggleGroup;
 				}
 			}

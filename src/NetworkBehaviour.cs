@@ -220,6 +220,8 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
         m_clientAuth.m_handlerDisconnected += OnDisconnected;
         m_clientAuth.m_handlerReceived += OnReceived;
         m_clientAuth.m_handlerError += OnError;
+        serverip = UnityEngine.PlayerPrefs.GetString("AuthServerIP", serverip);
+        serverport = UnityEngine.PlayerPrefs.GetInt("AuthServerPort", serverport);
         tryConnectAuth = m_clientAuth.Connect;
     }
 

@@ -23,7 +23,7 @@ public class RemeltReleasePopup : PopupWindow {
 	protected override void DirtyUpdate() {
 		// The cost is shown as a negative value because InventoryMenuSmith is in
 		// ObtainRewardTextItem's list of cost menus.
-		cost.InitUIData(new ObtainRewardTextItem.InitData() { type=eReward.STONE, value=Formula.theFormula.NeedStoneToRemoveRemelt
+		cost.InitUIData(new ObtainRewardTextItem.InitData() { type=eReward.magicStone, value=Formula.theFormula.NeedStoneToRemoveRemelt
 			, curMenu="InventoryMenuSmith" });
 	}
 

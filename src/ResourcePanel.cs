@@ -58,7 +58,7 @@ public class ResourcePanel : GameBehaviour {
 	/// Opens the shop on the tab given by shopIdx, passing the full shop table.
 	/// </summary>
 	public void OnClickPlusBtn(int shopIdx) {
-		var shopTable = Singleton<DataTable>.instance.Table.Find<fmDataShop>(eFmDataType.SHOP);
+		var shopTable = Singleton<DataTable>.instance.Table.Find<fmDataShop>(eFmDataType.shop);
 		var shop = new List<fmDataShop>();
 		foreach(var pair in shopTable) {
 			shop.Add(pair.Value);

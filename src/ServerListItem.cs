@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SampleClassLibrary;
 
 /// <summary>
 /// One row in the server picker, bound to an fmWorld and labelled with its IP.

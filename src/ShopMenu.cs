@@ -173,7 +173,7 @@ public class ShopMenu : AnimationMenuBase
 			if(Application.platform == RuntimePlatform.IPhonePlayer)
 				curShopKind = eShop._1;
 			else
-				curShopKind = eShop._0;
+				curShopKind = eShop.Product;
 
 			sealExchange.SetActive(false);
 			scrollList.gameObject.SetActive(true);

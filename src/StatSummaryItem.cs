@@ -48,7 +48,7 @@ public class StatSummaryItem : GameBehaviour
     {
         switch (data.option)
         {
-            case eOption.None:
+            case eOption.NONE:
                 {
                     CreateEmptySpace();
                 }

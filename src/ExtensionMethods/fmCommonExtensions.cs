@@ -153,7 +153,7 @@ namespace ExtensionMethods
                     return (eElement)elOpt.Value;
             }
 
-            return eElement.Etc;
+            return eElement.NONE;
         }
 
         public static string ToUIString(this rdItem item)
@@ -323,11 +323,11 @@ namespace ExtensionMethods
             string iName = string.Empty;
 
             // Items with a Beyond state get a coloured localized prefix before the name.
-            if (item.Beyond == eBeyond.Negative)
+            if (item.Beyond == eBeyond.ANCIENT)
             {
                 iName = string.Format("<color=#fd63ff>{0}</color> ", Singleton<LanguageManager>.instance.Get("token400"));
             }
-            else if (item.Beyond == eBeyond.Positive)
+            else if (item.Beyond == eBeyond.MYTHIC)
             {
                 iName = string.Format("<color=#fdff74>{0}</color> ", Singleton<LanguageManager>.instance.Get("token433"));
             }
@@ -710,10 +710,10 @@ namespace ExtensionMethods
             // The last argument is true when Beyond is Negative or any value numbered above it.
             float min = Formula.theOptRangeDisplayer.GetValue(parentItem.Lv, 
                 opt,
-                Formula.eMinMax.MIN, (int)parentItem.Beyond >= (int)eBeyond.Negative);
+                Formula.eMinMax.MIN, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
             float max = Formula.theOptRangeDisplayer.GetValue(parentItem.Lv,
                 opt,
-                Formula.eMinMax.MAX, (int)parentItem.Beyond >= (int)eBeyond.Negative);
+                Formula.eMinMax.MAX, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
 
             if (opt.ToString().Contains("Rate"))
                 return string.Format("({0}% ~ {1}%)",
@@ -729,10 +729,10 @@ namespace ExtensionMethods
         {
             float min = Formula.theOptRangeDisplayer.GetBaseValue(parentItem.Lv,
                 opt,
-                Formula.eMinMax.MIN, (int)parentItem.Beyond >= (int)eBeyond.Negative);
+                Formula.eMinMax.MIN, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
             float max = Formula.theOptRangeDisplayer.GetBaseValue(parentItem.Lv,
                 opt,
-                Formula.eMinMax.MAX, (int)parentItem.Beyond >= (int)eBeyond.Negative);
+                Formula.eMinMax.MAX, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
 
             if (opt.ToString().Contains("Rate"))
                 return string.Format("({0}% ~ {1}%)",
@@ -752,10 +752,10 @@ namespace ExtensionMethods
                 case fmCommon.eReward.item:
                     file = "ui_icon_item";
                     break;
-                case fmCommon.eReward.gold:
+                case fmCommon.eReward.GOLD:
                     file = big == true ? "Icon_b_gold" : "ui_icon_gold";
                     break;
-                case fmCommon.eReward.ruby:
+                case fmCommon.eReward.RUBY:
                     file = big == true ? "Icon_b_ruby" : "ui_icon_ruby";
                     break;
                 case fmCommon.eReward.magicStone:
@@ -870,12 +870,12 @@ namespace ExtensionMethods
             list.Add(data);
 
             data = new ObtainRewardTextItem.InitData();
-            data.type = eReward.gold;
+            data.type = eReward.GOLD;
             data.value = rs.Gold;
             list.Add(data);
 
             data = new ObtainRewardTextItem.InitData();
-            data.type = eReward.ruby;
+            data.type = eReward.RUBY;
             data.value = rs.Ruby;
             list.Add(data);
 
