@@ -134,8 +134,6 @@ public class ItemRemeltMenu : AnimationMenuBase {
 					obj.transform.SetParent (textContainer);
 					obj.transform.localScale = Vector3.one;
 					
-					// RemeltItem gets a string of the form "index:remelt:locked:text" here, unlike
-					// the InitData object used by the smith menu.
 					obj.SendMessage ("InitUIData", new RemeltItem.InitData() { idx = opt.Index, bRemelt = opt.Remelt, bLock = isLimitedRemelt, opt = opt.ToUIStringData() });
 					obj.GetComponent<Toggle> ().group = optionToggleGroup;
 				}
