@@ -307,21 +307,21 @@ namespace GameServer
 
         // ---- battles ----------------------------------------------------------------------------
 
-        Battle NewBattle(Lord l, eBattleKind kind, int area, int place)
+        Search NewSearch(Lord l, eBattleKind kind, int area, int place)
         {
-            l.Battle = new Battle() { Code = rnd.Next(1, int.MaxValue), Kind = kind, Area = area, Place = place };
-            return l.Battle;
+            l.Search = new Search() { Code = rnd.Next(1, int.MaxValue), Kind = kind, Area = area, Place = place };
+            return l.Search;
         }
 
         /// <summary>
         /// The pending battle if the clear code and kind match (it is then used up), else null.
         /// </summary>
-        static Battle Take(Lord l, eBattleKind kind, int code)
+        static Search Take(Lord l, eBattleKind kind, int code)
         {
-            Battle b = l.Battle;
+            Search b = l.Search;
             if (b == null || b.Kind != kind || b.Code != code)
                 return null;
-            l.Battle = null;
+            l.Search = null;
             return b;
         }
 
@@ -330,7 +330,7 @@ namespace GameServer
             fmDataExplore row = ExploreRow(rq.m_nCode);
             if (row == null || row.m_nArrAppearMon.Length == 0 || !IsOpen(l, rq.m_nCode))
                 return Fail(rq, Refused);
-            Battle b = NewBattle(l, eBattleKind.Explore, rq.m_nCode, rq.m_nCode);
+            Search b = NewSearch(l, eBattleKind.Explore, rq.m_nCode, rq.m_nCode);
             for (int i = 0; i < Math.Max(1, Math.Min(rq.m_nCount, 10)); i++)
                 b.List.Add(new fmDiscovery() { MonCode = Pick(row.m_nArrAppearMon) });
             return new PT_CG_Explore_Search_RS() { Code = b.Code, m_list = b.List, m_rdStat = l.Stat };
@@ -338,7 +338,7 @@ namespace GameServer
 
         FmPacket ExploreClear(Lord l, PT_CG_Explore_Clear_RQ rq)
         {
-            Battle b = Take(l, eBattleKind.Explore, rq.Code);
+            Search b = Take(l, eBattleKind.Explore, rq.Code);
             if (b == null)
                 return Fail(rq, Refused);
             PT_CG_Explore_Clear_RS rs = new PT_CG_Explore_Clear_RS() { m_stat = l.Stat, m_rdLordInfo = l.Info };
@@ -371,7 +371,7 @@ namespace GameServer
             fmDataMaze row;
             if (!Table.Find<fmDataMaze>(eFmDataType.MAZE).TryGetValue(rq.m_nFloor, out row) || rq.m_nFloor >= l.Info.Floor)
                 return Fail(rq, Refused);
-            Battle b = NewBattle(l, eBattleKind.Maze, -1, rq.m_nFloor);
+            Search b = NewSearch(l, eBattleKind.Maze, -1, rq.m_nFloor);
             foreach (int mon in row.m_nArrAppearMon)
                 b.List.Add(new fmDiscovery() { MonCode = mon });
             b.Rival = Rival(l);
@@ -387,7 +387,7 @@ namespace GameServer
         /// </summary>
         FmPacket MazePvp(Lord l, PT_CG_Maze_Pvp_RQ rq)
         {
-            Battle b = l.Battle;
+            Search b = l.Search;
             if (b == null || b.Kind != eBattleKind.Maze || b.Rival == null)
                 return Fail(rq, Refused);
             Lord rival = b.Rival;
@@ -407,7 +407,7 @@ namespace GameServer
 
         FmPacket MazeClear(Lord l, PT_CG_Maze_Clear_RQ rq)
         {
-            Battle b = Take(l, eBattleKind.Maze, rq.Code);
+            Search b = Take(l, eBattleKind.Maze, rq.Code);
             if (b == null)
                 return Fail(rq, Refused);
             PT_CG_Maze_Clear_RS rs = new PT_CG_Maze_Clear_RS() { m_stat = l.Stat, m_rdLordInfo = l.Info };
@@ -425,7 +425,7 @@ namespace GameServer
             fmDataInDun row = InDunRow(rq.m_nInDunCode, rq.m_nPlace);
             if (row == null || !IsOpen(l, rq.m_nInDunCode))
                 return Fail(rq, Refused);
-            Battle b = NewBattle(l, eBattleKind.Dungeon, rq.m_nInDunCode, rq.m_nPlace);
+            Search b = NewSearch(l, eBattleKind.Dungeon, rq.m_nInDunCode, rq.m_nPlace);
             foreach (int mon in row.m_nArrAppearMon)
                 b.List.Add(new fmDiscovery() { MonCode = mon });
             if (row.m_nBoss > 0)
@@ -438,7 +438,7 @@ namespace GameServer
         /// </summary>
         FmPacket InDunClear(Lord l, PT_CG_InDun_Clear_RQ rq)
         {
-            Battle b = Take(l, eBattleKind.Dungeon, rq.Code);
+            Search b = Take(l, eBattleKind.Dungeon, rq.Code);
             if (b == null)
                 return Fail(rq, Refused);
             rdInDun dun = l.InDuns.Find(r => r.Code == b.Area);
@@ -507,7 +507,7 @@ namespace GameServer
                 return Fail(rq, eErrorCode.DTOMB_COUNT_NONE);
             List<fmDataMonster> dragons = new List<fmDataMonster>(Table.Find<fmDataMonster>(eFmDataType.Monster).Values).FindAll(IsDragon);
             l.Info.DTombCnt--;
-            Battle b = NewBattle(l, eBattleKind.Lair, -2, (int)rq.m_eLevel);
+            Search b = NewSearch(l, eBattleKind.Lair, -2, (int)rq.m_eLevel);
             b.Level = rq.m_eLevel;
             for (int i = 0; i < 3; i++)
                 b.List.Add(new fmDiscovery() { MonCode = Pick(dragons).Code });
@@ -516,7 +516,7 @@ namespace GameServer
 
         FmPacket LairClear(Lord l, PT_CG_DragonTomb_Clear_RQ rq)
         {
-            Battle b = Take(l, eBattleKind.Lair, rq.Code);
+            Search b = Take(l, eBattleKind.Lair, rq.Code);
             if (b == null)
                 return Fail(rq, Refused);
             PT_CG_DragonTomb_Clear_RS rs = new PT_CG_DragonTomb_Clear_RS() { m_stat = l.Stat, m_rdLordInfo = l.Info };
@@ -551,7 +551,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Lords by maze floor, then level; the first 50.
+        /// Lords by maze floor, then level; the first 50, with the floors they cleared (Floor - 1, as
+        /// the client shows its own).
         /// </summary>
         FmPacket RankList(Lord l, PT_CG_Rank_GetList_RQ rq)
         {
@@ -559,7 +560,7 @@ namespace GameServer
             sorted.Sort((a, b) => a.Info.Floor != b.Info.Floor ? b.Info.Floor.CompareTo(a.Info.Floor) : b.Info.Lv.CompareTo(a.Info.Lv));
             PT_CG_Rank_GetList_RS rs = new PT_CG_Rank_GetList_RS() { m_nMyRank = sorted.IndexOf(l) + 1 };
             for (int i = 0; i < sorted.Count && i < 50; i++)
-                rs.m_list.Add(new fmRanker() { Rank = i + 1, Name = sorted[i].Info.Name, Floor = sorted[i].Info.Floor });
+                rs.m_list.Add(new fmRanker() { Rank = i + 1, Name = sorted[i].Info.Name, Floor = sorted[i].Info.Floor - 1 });
             return rs;
         }
 

@@ -17,7 +17,7 @@ namespace GameServer
     /// <summary>
     /// A search waiting for its clear request, under its clear code.
     /// </summary>
-    public class Battle
+    public class Search
     {
         public int Code;
         public eBattleKind Kind;
@@ -42,7 +42,7 @@ namespace GameServer
         public int Points;
         public eLevel ExploreLevel;
         public int NextSlot = 1;
-        public Battle Battle;
+        public Search Search;
         public string IabToken;
         public int IabCode;
         internal Server.Conn Conn;
@@ -289,7 +289,7 @@ namespace GameServer
         /// difficulty; a dungeon boss gives a secret key. Worn set bonuses add EXP %, stones and
         /// drop chance. The payment is applied and the new items are added (and broadcast).
         /// </summary>
-        fmDiscoveryRs Reward(Lord l, Battle b, List<rdItem> items)
+        fmDiscoveryRs Reward(Lord l, Search b, List<rdItem> items)
         {
             fmAbility ab = Ability(l);
             fmDiscoveryRs rs = new fmDiscoveryRs();

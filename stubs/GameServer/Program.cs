@@ -7,7 +7,7 @@ using fmCommon;
 
 namespace GameServer
 {
-    public static class Program
+    static class Program
     {
         public static void Main(string[] args)
         {
