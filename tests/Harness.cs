@@ -1,0 +1,143 @@
+// The shared test harness. Tests run one at a time: the engine stand-in and the game's singletons are static.
+// One server stand-in serves the whole run, so each test uses its own player ids and lord names.
+//   Harness.Server                      the server stand-in (started once, free loopback ports); Server.FindLord(name)
+//   Harness.Lord(name)                  the server's state of a lord (GameServer.Lord), or null
+//   Harness.Start(playerId[, dataPath]) engine reset, settings (new temp data folder unless given), title prefabs,
+//                                       title scene built and awake; returns its TitleMenu (also Harness.Title)
+//   Harness.TouchToStart()              runs until the touch-to-start panel shows (closing the auth notice), taps it
+//   Harness.EnterNickname(name)         runs until the nickname popup opens, types the name and confirms
+//   Harness.Login(playerId, nickname[, mainScene, dataPath])  the whole title flow: Start, touch to start, the
+//                                       nickname if asked, MainScene loaded (built by mainScene if given), chat connected
+//   Harness.DataPath                    the data folder of the last Start (pass it again to keep PlayerPrefs and files)
+//   Harness.Run(frames) / Harness.RunUntil(done, what[, maxFrames])  frames; RunUntil fails the test at the limit
+//   Harness.Popup<T>() / Harness.PopupText()  the open popup on top if it is a T (else null); the texts it shows
+//   Harness.Log                         what the game (and the server) wrote to the console since Start
+// Prefabs for other screens: TitleScene.Popup<T>(path, fieldNames...), TitleScene.Prefab(path, types...),
+// TitleScene.Child(parent, name, types...), TitleScene.Fields(component, fieldNames...) (examples/Title/TitleScene.cs).
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Harness
+{
+    static GameServer.Server server;
+    static StringWriter log = new StringWriter();
+    static TextWriter console = TextWriter.Synchronized(log);
+    static string root = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+    static int runs;
+
+    public static TitleMenu Title;
+    public static string DataPath;
+
+    public static GameServer.Server Server
+    {
+        get
+        {
+            if (server == null)
+            {
+                Console.SetOut(console);
+                AppDomain.CurrentDomain.ProcessExit += delegate { if (Directory.Exists(root)) Directory.Delete(root, true); };
+                server = new GameServer.Server(0, 0, 0, "");
+                server.Start();
+            }
+            return server;
+        }
+    }
+
+    public static GameServer.Lord Lord(string name)
+    {
+        return Server.FindLord(name);
+    }
+
+    public static string Log
+    {
+        get { lock (console) return log.ToString(); }
+    }
+
+    public static TitleMenu Start(string playerId, string dataPath = null)
+    {
+        int port = Server.AuthPort;
+        Engine.Reset();
+        lock (console) log.GetStringBuilder().Clear();
+        DataPath = dataPath != null ? dataPath : Path.Combine(root, (++runs).ToString());
+        TitleScene.Settings(DataPath, GameServer.Server.Host, port, playerId);
+        TitleScene.RegisterPrefabs();
+        Title = TitleScene.Build();
+        return Title;
+    }
+
+    public static void TouchToStart()
+    {
+        GameObject panel = Title.FindComponentInChild("TouchToStartPanel");
+        RunUntil(delegate
+        {
+            PopupWindow notice = Popup<PopupWindow>();
+            if (notice != null && notice.name.StartsWith("NoticePopup"))
+                notice.OnConfirm();
+            return panel.activeSelf;
+        }, "touch-to-start panel");
+        Title.OnClickGameStart();
+    }
+
+    public static void EnterNickname(string name)
+    {
+        RunUntil(delegate { return Popup<CreateNickPopup>() != null; }, "nickname popup");
+        CreateNickPopup popup = Popup<CreateNickPopup>();
+        popup.inputField.text = name;
+        popup.OnConfirm();
+    }
+
+    public static void Login(string playerId, string nickname, Action mainScene = null, string dataPath = null)
+    {
+        Start(playerId, dataPath);
+        Engine.RegisterScene("MainScene", mainScene != null ? mainScene : delegate { });
+        TouchToStart();
+        RunUntil(delegate { return Application.loadedLevelName == "MainScene" || Popup<CreateNickPopup>() != null; }, "enter world");
+        if (Application.loadedLevelName != "MainScene")
+            EnterNickname(nickname);
+        RunUntil(delegate { return Application.loadedLevelName == "MainScene" && Immortal<NetworkBehaviour>.instance.isConnectedChat; }, "MainScene and chat");
+    }
+
+    public static void Run(int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.RunFrame();
+            Thread.Sleep(1);
+        }
+    }
+
+    public static void RunUntil(Func<bool> done, string what, int maxFrames = 3000)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (done())
+                return;
+            Engine.RunFrame();
+            Thread.Sleep(1);
+        }
+        if (done())
+            return;
+        StringBuilder errors = new StringBuilder();
+        foreach (Exception e in Engine.Errors)
+            errors.AppendLine(e.ToString());
+        string text = Log;
+        Assert.Fail("not reached in " + maxFrames + " frames: " + what + "\n" + errors + text.Substring(Math.Max(0, text.Length - 3000)));
+    }
+
+    public static T Popup<T>() where T : PopupWindow
+    {
+        return TitleScene.TopPopup() as T;
+    }
+
+    public static string PopupText()
+    {
+        PopupWindow popup = TitleScene.TopPopup();
+        return popup != null ? TitleScene.PopupText(popup) : null;
+    }
+}
