@@ -101,11 +101,11 @@ public class InventoryMenuInven : InventoryMenuBase
 			// Stats are shown compared with the item currently equipped in the same part.
 			var curEquipItem = GetCurEquipItem(item.Parts);
 
-			var baseOptList = item.ToBaseOptComparedUIString(curEquipItem);
+			var baseOptList = curEquipItem.ToBaseOptComparedUIString(item);
 			foreach(var opt in baseOptList)
 				AddOptionString(baseOptContainer, opt);
 
-			baseOptList = item.ToAddedOptComparedUIString(curEquipItem);
+			baseOptList = curEquipItem.ToAddedOptComparedUIString(item);
 			foreach(var opt in baseOptList)
 			{
 				if(opt.isRemelt)

@@ -11,7 +11,7 @@ using System;
 public class XRandom {
 	public static int Get(int max)
 	{
-		long nTime = DateTime.Now.Ticks;
+		long nTime = DateTime.Now.Ticks % 32749;
 		nTime = (nTime * 32719 + 3) % 32749;
 		return (int)nTime % max;
 	}

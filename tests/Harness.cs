@@ -112,6 +112,60 @@ public static class Harness
         }
     }
 
+    // The part of MainScene the battle jobs use (call after Login): the MenuDepthController with a plain home menu,
+    // menus found under Harness.Menus (put a job's menu there, built inactive; Global.ChangeMenu opens it),
+    // BattleMenu and BattleResultMenu with the children their code looks up, and the prefabs a battle opens.
+    public static Transform Menus;
+
+    public static void BattleScene()
+    {
+        Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
+        GameObject root = TitleScene.Inactive("MenuDepthController");
+        MenuDepthController ctrl = root.AddComponent<MenuDepthController>();
+        ctrl.homeMenu = TitleScene.Child(root, "HomeMenu", typeof(AnimationMenuBase));
+        Menus = TitleScene.Child(root, "Menus").transform;
+        ctrl.findRoots = new Transform[] { Menus };
+
+        GameObject battle = TitleScene.Inactive("BattleMenu");
+        foreach (string name in new string[] { "TextMenuTitle", "TextAreaName", "TextMonName", "TextMyElement", "TextMonElement", "TextGameTip" })
+            TitleScene.Child(battle, name, text);
+        foreach (string name in new string[] { "ImageBG", "ImageMyElement", "ImageMonElement" })
+            TitleScene.Child(battle, name, image);
+        TitleScene.Child(battle, "ImagePVP");
+        foreach (string name in new string[] { "MyChar", "EnemyChar" })
+        {
+            GameObject c = TitleScene.Child(battle, name);
+            TitleScene.Child(c, "ImageChar", image);
+            TitleScene.Child(c, "HPBar", image);
+            TitleScene.Child(c, "TextHP", text);
+            c.AddComponent<BattleCharacter>();
+        }
+        battle.AddComponent<BattleMenu>();
+        battle.transform.SetParent(Menus);
+
+        GameObject result = TitleScene.Inactive("BattleResultMenu");
+        foreach (string name in new string[] { "TextBattleResult", "ObtainText", "FailText" })
+            TitleScene.Child(result, name, text);
+        TitleScene.Child(result, "ObtainReward");
+        TitleScene.Child(result, "ObtainRewardItem");
+        GameObject buttons = TitleScene.Child(result, "ExtendButtons");
+        TitleScene.Child(buttons, "ButtonRetry");
+        buttons.AddComponent<BattleResultButtons>();
+        result.AddComponent<BattleResultMenu>();
+        result.transform.SetParent(Menus);
+        root.SetActive(true);
+
+        TitleScene.Prefab("Prefabs/DamageText", text);
+        TitleScene.Prefab("Intuos3/Hit_01");
+        GameObject row = TitleScene.Prefab("Prefabs/RewardItem", typeof(RewardItem));
+        TitleScene.Child(row, "Background", image);
+        TitleScene.Child(row, "ItemThumb", image);
+        row = TitleScene.Prefab("Prefabs/ObtainRewardTextItem", typeof(ObtainRewardTextItem));
+        TitleScene.Child(row, "Image", image);
+        TitleScene.Child(row, "Text", text);
+        TitleScene.Fields(TitleScene.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
+    }
+
     public static void RunUntil(Func<bool> done, string what, int maxFrames = 3000)
     {
         for (int i = 0; i < maxFrames; i++)

@@ -293,6 +293,21 @@ namespace GameServer
         }
 
         /// <summary>
+        /// For tests: drops the lord's game connection, by a reset (as a lost network) or an orderly close.
+        /// </summary>
+        public void Drop(string lordName, bool reset)
+        {
+            lock (sync)
+            {
+                TcpClient c = FindLord(lordName).Conn.Client;
+                if (reset)
+                    c.Client.Close(0);
+                else
+                    c.Close();
+            }
+        }
+
+        /// <summary>
         /// Operator gift: credits the lord and tells it if it is connected. False if no such lord.
         /// </summary>
         public bool Gift(string lordName, eFinance finance, int amount)
