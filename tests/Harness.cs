@@ -166,6 +166,72 @@ public static class Harness
         TitleScene.Fields(TitleScene.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
     }
 
+    // Prefabs many screens open (call after Login): the sliding message, the item preview popup and its option rows.
+    public static void CommonPrefabs()
+    {
+        Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
+        TitleScene.Fields(TitleScene.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
+        GameObject opt = TitleScene.Prefab("Prefabs/ItemOptionItem", typeof(ItemOptionItem));
+        TitleScene.Child(opt, "TextKind", text);
+        TitleScene.Child(opt, "TextValue", text);
+        GameObject preview = TitleScene.Popup<ItemPreviewScript>("Prefabs/ItemPreviewPopup").gameObject;
+        TitleScene.Child(preview, "TextItemName", text);
+        foreach (string name in new string[] { "ItemThumb", "ImageBG", "ImageAncient", "ImageElement" })
+            TitleScene.Child(preview, name, image);
+        TitleScene.Child(preview, "BaseOptContainer");
+        TitleScene.Child(preview, "AddOptContainer", typeof(CommonScrollList));
+    }
+
+    // MainScene's frame (Login's mainScene: delegate { Harness.MainScene("MailMenu"); }): under "MainCanvas" the
+    // MenuDepthController with the HomeMenu (Harness.Home: stat texts, stat alert, equip slots 0 and 1), Harness.Menus (its
+    // find root) with the StaticBottomMenu and a plain inactive menu per name (add a job's real menu there, built inactive),
+    // and the ResourcePanel.
+    public static HomeMenu Home;
+
+    public static void MainScene(params string[] menus)
+    {
+        Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
+        GameObject canvas = TitleScene.Inactive("MainCanvas");
+        canvas.AddComponent<CanvasGroup>();
+        GameObject root = TitleScene.Child(canvas, "MenuDepthController");
+        GameObject home = TitleScene.Child(root, "HomeMenu");
+        foreach (string name in new string[] { "TextValueAtk", "TextValueDef", "TextValueHp" })
+            TitleScene.Child(home, name, text);
+        TitleScene.Child(home, "TextStatAlert");
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject slot = TitleScene.Child(home, "EquipSlot" + i, image);
+            TitleScene.Child(slot, "ItemThumb", image);
+            TitleScene.Child(slot, "ImageAncient", image);
+            slot.AddComponent<EquipSlot>().slotIdx = i;
+        }
+        Home = home.AddComponent<HomeMenu>();
+        Menus = TitleScene.Child(root, "Menus").transform;
+        TitleScene.Child(Menus.gameObject, "StaticBottomMenu", typeof(StaticBottomMenu));
+        foreach (string name in menus)
+            TitleScene.Child(Menus.gameObject, name, typeof(AnimationMenuBase)).SetActive(false);
+        MenuDepthController ctrl = root.AddComponent<MenuDepthController>();
+        ctrl.homeMenu = home;
+        ctrl.findRoots = new Transform[] { Menus };
+
+        GameObject panel = TitleScene.Child(canvas, "ResourcePanel");
+        ResourcePanel header = panel.AddComponent<ResourcePanel>();
+        header.resources = new UnityEngine.UI.Text[3];
+        string[] res = { "TextGold", "TextStone", "TextRuby" };
+        for (int i = 0; i < 3; i++)
+            header.resources[i] = TitleScene.Child(panel, res[i], text).GetComponent<UnityEngine.UI.Text>();
+        foreach (string name in new string[] { "TextNickname", "TextLV", "TextExpRate" })
+            TitleScene.Child(panel, name, text);
+        TitleScene.Child(panel, "ImageExpBar", image);
+        canvas.SetActive(true);
+    }
+
+    // The texts of the sliding messages on screen, oldest first.
+    public static string[] Slides()
+    {
+        return Array.ConvertAll(Immortal<SlidingMsgController>.instance.GetComponentsInChildren<SlidingMsg>(), m => m.mMsg.text);
+    }
+
     public static void RunUntil(Func<bool> done, string what, int maxFrames = 3000)
     {
         for (int i = 0; i < maxFrames; i++)

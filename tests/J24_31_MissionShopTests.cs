@@ -17,7 +17,7 @@ public class MissionShopTests
     static GameServer.Lord Login(string name)
     {
         Harness.Login(name.ToLower() + "-player", name);
-        T.Fields(T.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
+        Harness.CommonPrefabs();
         GameObject row = T.Prefab("Prefabs/MissionListItem", typeof(MissionListItem));
         T.Child(row, "ButtonComplete", typeof(Image), typeof(Button));
         T.Child(row, "TextContents", typeof(Text));
@@ -28,22 +28,11 @@ public class MissionShopTests
         foreach (string path in new[] { "Prefabs/PointShopListItem", "Prefabs/GoodsShopListItem" })
         {
             row = T.Prefab(path, typeof(ShopListItem));
-            T.Child(row, "ImageFrame", typeof(Image));
-            T.Child(row, "ImageThumb", typeof(Image));
+            foreach (string image in new[] { "ImageFrame", "ImageThumb", "ImageIcon", "ImageGoods" })
+                T.Child(row, image, typeof(Image));
             T.Child(row, "TextName", typeof(Text));
             T.Child(row, "TextPrice", typeof(Text));
-            T.Child(row, "ImageIcon", typeof(Image));
-            T.Child(row, "ImageGoods", typeof(Image));
         }
-        GameObject preview = T.Popup<ItemPreviewScript>("Prefabs/ItemPreviewPopup").gameObject;
-        T.Child(preview, "TextItemName", typeof(Text));
-        foreach (string name2 in new[] { "ItemThumb", "ImageBG", "ImageAncient", "ImageElement" })
-            T.Child(preview, name2, typeof(Image));
-        T.Child(preview, "BaseOptContainer");
-        T.Child(preview, "AddOptContainer", typeof(CommonScrollList));
-        GameObject opt = T.Prefab("Prefabs/ItemOptionItem", typeof(ItemOptionItem));
-        T.Child(opt, "TextKind", typeof(Text));
-        T.Child(opt, "TextValue", typeof(Text));
         return Harness.Lord(name);
     }
 
@@ -88,11 +77,6 @@ public class MissionShopTests
     static MissionListItem Row(MissionMenu menu, int code) { return Rows(menu).Find(r => ((rdMission)r.GetData()).Code == code); }
 
     static ShopListItem ShopRow(ShopMenu menu, int code) { return menu.GetComponentsInChildren<ShopListItem>().First(r => ((fmDataShop)r.GetData()).Code == code); }
-
-    static List<string> Slides()
-    {
-        return Immortal<SlidingMsgController>.instance.GetComponentsInChildren<SlidingMsg>().Select(r => r.mMsg.text).ToList();
-    }
 
     static ShopMenu Shop()
     {
@@ -162,8 +146,8 @@ public class MissionShopTests
         Assert.Equal(6, ((rdMission)last.GetData()).Code);
         Assert.False(last.FindComponentInChild<Button>("ButtonComplete").interactable);
         Assert.False(badge.GetComponent<Image>().enabled);
-        Harness.RunUntil(() => Slides().Count == 2, "two level-up messages");
-        Assert.All(Slides(), s => Assert.Equal("Level up!", s));
+        Harness.RunUntil(() => Harness.Slides().Length == 2, "two level-up messages");
+        Assert.All(Harness.Slides(), s => Assert.Equal("Level up!", s));
         Assert.Empty(Engine.Errors);
     }
 
@@ -205,8 +189,8 @@ public class MissionShopTests
         Assert.Equal(new[] { 1, 2, 1 }, new[] { client(7), client(2), client(3) });
         Assert.Equal("2", Text(badge, "Text"));
         Harness.RunUntil(() => server(7) == 1 && server(2) == 2 && server(3) == 1, "server keeps the counters");
-        Harness.RunUntil(() => Slides().Count == 2, "mission complete messages");
-        Assert.All(Slides(), s => Assert.Equal("Mission complete!", s));
+        Harness.RunUntil(() => Harness.Slides().Length == 2, "mission complete messages");
+        Assert.All(Harness.Slides(), s => Assert.Equal("Mission complete!", s));
 
         // a reached mission is not counted again
         Immortal<MissionChecker>.instance.Hash(eMission.Combine, 0, eMission.ExploreClear, 0);
@@ -263,8 +247,8 @@ public class MissionShopTests
         Assert.Equal(1101, item.Code);
         Assert.Equal(eGrade.Rare, item.Grade);
         Assert.Contains(item.GetNameString(), Harness.PopupText());
-        Harness.RunUntil(() => Slides().Count == 2, "purchase messages");
-        Assert.Equal(new[] { "Gold Pack purchased!", "Purchase complete!" }, Slides());
+        Harness.RunUntil(() => Harness.Slides().Length == 2, "purchase messages");
+        Assert.Equal(new[] { "Gold Pack purchased!", "Purchase complete!" }, Harness.Slides());
         Assert.Empty(Engine.Errors);
     }
 

@@ -33,8 +33,7 @@ public class PacketTests
 
 	static byte[] Wire(FmPacket fp)
 	{
-		Packet p = new Packet(fp);
-		return p.GetBuffer().Take(p.GetPacketLen()).ToArray();
+		return new Packet(fp).GetBuffer();
 	}
 
 	[Fact]

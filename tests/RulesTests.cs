@@ -58,8 +58,8 @@ public class RulesTests
 			fmAbility ab = new fmAbility(10, new rdStat() { Atk = 3, Def = 4, Hp = 5 }, items);
 			Dictionary<eOption, fmOption> dic;
 			Assert.True(ab.TryGetRefDic(out dic));
-			// attack 5..10 + 2/level + 2/point + items: 39..48, + 4 bonus; def 1/level + 2/point + 7;
-			// HP (100 + 20/level + 20/point + 50) x 110% (the SETHP tier of 2 pieces, xALLSET counting)
+			// atk 5..10 + 2/level + 2/point + items = 39..48, +4; def 1/level + 2/point + 7;
+			// HP (100 + 20/level + 20/point + 50) x 110% (SETHP tier of 2 pieces, xALLSET counts)
 			Assert.Equal(47, ab.DP_DPS);
 			Assert.Equal(25, ab.DP_DEF);
 			Assert.Equal(495, ab.DP_HP);
@@ -75,49 +75,64 @@ public class RulesTests
 		new fmSetEffect() { SetKind = eOption.SETAttack, SetCnt = 2, AddOpt = eOption.SETAttack, Value = 100 });
 	}
 
-	// A lord carrying HP regen and a 10% thorn set against a monster; the replay, applied from its
-	// start HPs, must reach the result it reports; a fight still open after MaxTurn is lost.
+	// Replays the actions from the start HPs in their order: nothing happens after a side falls,
+	// healing stops at full HP, a frozen or stunned side loses its next attack, and the result
+	// follows the HPs reached (a fight still open after MaxTurn is lost).
+	static void AssertReplayAddsUp(fmReplay replay)
+	{
+		int[] hp = { replay.MyStartHp, replay.OtherStartHp };
+		bool[] skip = new bool[2];
+		foreach (fmReplayNode n in replay.Nodes)
+		{
+			List<fmActNode>[] lists = { n.MyPreNodes, n.OtherPreNodes, n.MyInNodes, n.OtherInNodes, n.MyPostNodes, n.OtherPostNodes };
+			for (int i = 0; i < lists.Length; ++i)
+			{
+				int side = i % 2;
+				if (i / 2 == 1 && skip[side])
+				{
+					Assert.Empty(lists[i]);
+					skip[side] = false;
+				}
+				foreach (fmActNode a in lists[i])
+				{
+					Assert.True(hp[0] > 0 && hp[1] > 0, "an action after a side fell");
+					if (a.ActType == eActType.HEALING)
+						hp[side] += a.Value;
+					else
+						hp[1 - side] -= a.Value;
+					Assert.True(hp[0] <= replay.MyStartHp && hp[1] <= replay.OtherStartHp, "healed above full HP");
+					if (a.ActType == eActType.FREEZE || a.ActType == eActType.EXTERMINATION)
+						skip[1 - side] = true;
+				}
+			}
+		}
+		Assert.Equal(hp[1] <= 0, replay.Result == eBattleResult.WIN);
+		if (hp[0] > 0 && hp[1] > 0)
+			Assert.Equal(fmBattleProcess.MaxTurn, replay.Nodes.Count);
+	}
+
+	// Lords with regen, a 10% thorn set and a stun chance: strong or stunning wins, weak falls, slow loses.
 	[Theory]
-	[InlineData(50, 50, 0, 10, eBattleResult.WIN)]
-	[InlineData(1, 0, 0, 10, eBattleResult.LOSE)]
-	[InlineData(1, 0, 10000, 100, eBattleResult.LOSE)]
-	public void Battle_ResultFollowsTheReplayedHps(int level, int atk, int hp, int monLv, eBattleResult expected)
+	[InlineData(50, 50, 0, 0, 10, eBattleResult.WIN)]
+	[InlineData(10, 0, 0, 100, 10, eBattleResult.WIN)]
+	[InlineData(1, 0, 0, 0, 10, eBattleResult.LOSE)]
+	[InlineData(1, 0, 10000, 0, 100, eBattleResult.LOSE)]
+	public void Battle_ResultFollowsTheReplayedHps(int level, int atk, int hp, int stun, int monLv, eBattleResult expected)
 	{
 		WithSets(delegate
 		{
 			fmAbility ab = new fmAbility(level, new rdStat() { Atk = atk, Hp = hp },
-				new List<rdItem>() { Item(true, new rdOption[0], Opt(eOption.HPREGEN, 5), Opt(eOption.SETThorn, 1)) });
+				new List<rdItem>() { Item(true, new rdOption[0], Opt(eOption.HPREGEN, 5), Opt(eOption.SETThorn, 1), Opt(eOption.FullPowerS, stun)) });
 			fmReplay replay = Fight(ab, monLv);
 			Assert.Equal(ab.DP_HP, replay.MyStartHp);
 			Assert.Equal(new fmDataMonster() { m_nLv = monLv }.ToBattleMon().MaxHp, replay.OtherStartHp);
-
-			int me = replay.MyStartHp, you = replay.OtherStartHp;
-			foreach (fmReplayNode n in replay.Nodes)
-			{
-				List<fmActNode>[] lists = { n.MyPreNodes, n.OtherPreNodes, n.MyInNodes, n.OtherInNodes, n.MyPostNodes, n.OtherPostNodes };
-				for (int i = 0; i < lists.Length; ++i)
-				{
-					foreach (fmActNode a in lists[i])
-					{
-						Assert.True(me > 0 && you > 0, "an action after a side fell");
-						bool heal = a.ActType == eActType.HEALING;
-						if ((i % 2 == 0) == heal)
-							me += heal ? a.Value : -a.Value;
-						else
-							you += heal ? a.Value : -a.Value;
-						Assert.True(me <= replay.MyStartHp && you <= replay.OtherStartHp, "healed above full HP");
-					}
-				}
-			}
+			AssertReplayAddsUp(replay);
 			Assert.Equal(expected, replay.Result);
-			Assert.Equal(you <= 0, replay.Result == eBattleResult.WIN);
-			if (me > 0 && you > 0)
-				Assert.Equal(fmBattleProcess.MaxTurn, replay.Nodes.Count);
 		},
 		new fmSetEffect() { SetKind = eOption.SETThorn, SetCnt = 1, AddOpt = eOption.SETThorn, Value = 10 });
 	}
 
-	// Each act type appears when the lord has the option that causes it (rates at 100%), and not without.
+	// Each act type appears with the option that causes it (at 100%), not without; the replay adds up.
 	[Theory]
 	[InlineData(eActType.ATTACK, eOption.CriticalRate, 100f)]
 	[InlineData(eActType.EXTRA_ATTACK, eOption.ExtraChance, 100f)]
@@ -137,6 +152,7 @@ public class RulesTests
 			{
 				List<rdItem> items = new List<rdItem>() { Item(true, new rdOption[0], has ? new[] { Opt(opt, value) } : new rdOption[0]) };
 				fmReplay replay = Fight(new fmAbility(5, new rdStat(), items), 10);
+				AssertReplayAddsUp(replay);
 				bool found = replay.Nodes.SelectMany(n => n.MyPreNodes.Concat(n.MyInNodes).Concat(n.MyPostNodes))
 					.Any(a => a.ActType == act && a.IsCri == cri);
 				Assert.Equal(has, found);
