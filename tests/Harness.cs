@@ -12,6 +12,9 @@
 //   Harness.Run(frames) / Harness.RunUntil(done, what[, maxFrames])  frames; RunUntil fails the test at the limit
 //   Harness.Popup<T>() / Harness.PopupText()  the open popup on top if it is a T (else null); the texts it shows
 //   Harness.Log                         what the game (and the server) wrote to the console since Start
+//   Harness.CommonPrefabs() / ItemRow / InDunFlagPrefab / NotifyMsgPrefab  prefabs several jobs open (see each)
+//   Harness.ItemScreen<T>(go, texts...) / ItemDetail(go) / Cost(parent, name) / Children(parent, type, names...)  children screens share
+//   Harness.Text(component, name)       the text of its named Text child
 // Prefabs for other screens: TitleScene.Popup<T>(path, fieldNames...), TitleScene.Prefab(path, types...),
 // TitleScene.Child(parent, name, types...), TitleScene.Fields(component, fieldNames...) (examples/Title/TitleScene.cs).
 using System;
@@ -30,6 +33,7 @@ public static class Harness
     static TextWriter console = TextWriter.Synchronized(log);
     static string root = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
     static int runs;
+    static Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
 
     public static TitleMenu Title;
     public static string DataPath;
@@ -119,7 +123,6 @@ public static class Harness
 
     public static void BattleScene()
     {
-        Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
         GameObject root = TitleScene.Inactive("MenuDepthController");
         MenuDepthController ctrl = root.AddComponent<MenuDepthController>();
         ctrl.homeMenu = TitleScene.Child(root, "HomeMenu", typeof(AnimationMenuBase));
@@ -127,10 +130,8 @@ public static class Harness
         ctrl.findRoots = new Transform[] { Menus };
 
         GameObject battle = TitleScene.Inactive("BattleMenu");
-        foreach (string name in new string[] { "TextMenuTitle", "TextAreaName", "TextMonName", "TextMyElement", "TextMonElement", "TextGameTip" })
-            TitleScene.Child(battle, name, text);
-        foreach (string name in new string[] { "ImageBG", "ImageMyElement", "ImageMonElement" })
-            TitleScene.Child(battle, name, image);
+        Children(battle, text, "TextMenuTitle", "TextAreaName", "TextMonName", "TextMyElement", "TextMonElement", "TextGameTip");
+        Children(battle, image, "ImageBG", "ImageMyElement", "ImageMonElement");
         TitleScene.Child(battle, "ImagePVP");
         foreach (string name in new string[] { "MyChar", "EnemyChar" })
         {
@@ -144,8 +145,7 @@ public static class Harness
         battle.transform.SetParent(Menus);
 
         GameObject result = TitleScene.Inactive("BattleResultMenu");
-        foreach (string name in new string[] { "TextBattleResult", "ObtainText", "FailText" })
-            TitleScene.Child(result, name, text);
+        Children(result, text, "TextBattleResult", "ObtainText", "FailText");
         TitleScene.Child(result, "ObtainReward");
         TitleScene.Child(result, "ObtainRewardItem");
         GameObject buttons = TitleScene.Child(result, "ExtendButtons");
@@ -163,23 +163,76 @@ public static class Harness
         row = TitleScene.Prefab("Prefabs/ObtainRewardTextItem", typeof(ObtainRewardTextItem));
         TitleScene.Child(row, "Image", image);
         TitleScene.Child(row, "Text", text);
-        TitleScene.Fields(TitleScene.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
+        CommonPrefabs();
     }
 
     // Prefabs many screens open (call after Login): the sliding message, the item preview popup and its option rows.
     public static void CommonPrefabs()
     {
-        Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
         TitleScene.Fields(TitleScene.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
-        GameObject opt = TitleScene.Prefab("Prefabs/ItemOptionItem", typeof(ItemOptionItem));
-        TitleScene.Child(opt, "TextKind", text);
-        TitleScene.Child(opt, "TextValue", text);
-        GameObject preview = TitleScene.Popup<ItemPreviewScript>("Prefabs/ItemPreviewPopup").gameObject;
-        TitleScene.Child(preview, "TextItemName", text);
-        foreach (string name in new string[] { "ItemThumb", "ImageBG", "ImageAncient", "ImageElement" })
-            TitleScene.Child(preview, name, image);
-        TitleScene.Child(preview, "BaseOptContainer");
-        TitleScene.Child(preview, "AddOptContainer", typeof(CommonScrollList));
+        Children(TitleScene.Prefab("Prefabs/ItemOptionItem", typeof(ItemOptionItem)), text, "TextKind", "TextValue");
+        ItemDetail(TitleScene.Popup<ItemPreviewScript>("Prefabs/ItemPreviewPopup").gameObject);
+    }
+
+    // The item detail of the item screens and the preview popup.
+    public static void ItemDetail(GameObject go)
+    {
+        TitleScene.Child(go, "TextItemName", text);
+        Children(go, image, "ItemThumb", "ImageBG", "ImageElement", "ImageAncient");
+        TitleScene.Child(go, "BaseOptContainer", typeof(UnityEngine.UI.GridLayoutGroup));
+        TitleScene.Child(go, "AddOptContainer", typeof(CommonScrollList));
+    }
+
+    // An item screen on go (inactive): its ToggleGroup, list, item detail and these Text children, then its component.
+    public static T ItemScreen<T>(GameObject go, params string[] texts) where T : InventoryMenuBase
+    {
+        go.AddComponent<UnityEngine.UI.ToggleGroup>();
+        TitleScene.Child(go, "CommonScrollList", typeof(CommonScrollList));
+        ItemDetail(go);
+        Children(go, text, texts);
+        return go.AddComponent<T>();
+    }
+
+    // An item list row prefab (Prefabs/ItemListItem with a Toggle, Prefabs/ComposeListItem with a ToggleCustom) wired to OnClickItem.
+    public static void ItemRow(string path, Type toggle)
+    {
+        GameObject row = TitleScene.Prefab(path, toggle, typeof(ItemListItem));
+        Children(row, image, "Background", "ItemThumb", "ImageElement", "ImageAncient");
+        Children(row, null, "EquipTag", "ImageNew");
+        Action<bool> click = row.GetComponent<ItemListItem>().OnClickItem;
+        if (toggle == typeof(UnityEngine.UI.Toggle)) row.GetComponent<UnityEngine.UI.Toggle>().onValueChanged.AddListener(click);
+        else row.GetComponent<UnityEngine.UI.ToggleCustom>().onValueChanged.AddListener(click);
+    }
+
+    public static void InDunFlagPrefab()
+    {
+        TitleScene.Child(TitleScene.Prefab("Prefabs/InDunFlag", typeof(InDunFlagScript), typeof(Animator)), "Image", image);
+    }
+
+    public static void NotifyMsgPrefab()
+    {
+        TitleScene.Child(TitleScene.Prefab("Prefabs/Common/NotifyMsg", typeof(NotifyMsg)), "Text", text);
+    }
+
+    // A cost or reward: an ObtainRewardTextItem with its Image and Text.
+    public static void Cost(GameObject parent, string name)
+    {
+        GameObject go = TitleScene.Child(parent, name, typeof(ObtainRewardTextItem));
+        TitleScene.Child(go, "Image", image);
+        TitleScene.Child(go, "Text", text);
+    }
+
+    // A child per name, with a component of that type (none if null).
+    public static void Children(GameObject parent, Type type, params string[] names)
+    {
+        foreach (string n in names)
+            TitleScene.Child(parent, n, type == null ? Type.EmptyTypes : new Type[] { type });
+    }
+
+    // The text of a GameBehaviour's named Text child.
+    public static string Text(Component c, string name)
+    {
+        return ((GameBehaviour)c).FindComponentInChild<UnityEngine.UI.Text>(name).text;
     }
 
     // MainScene's frame (Login's mainScene: delegate { Harness.MainScene("MailMenu"); }): under "MainCanvas" the
@@ -190,13 +243,11 @@ public static class Harness
 
     public static void MainScene(params string[] menus)
     {
-        Type text = typeof(UnityEngine.UI.Text), image = typeof(UnityEngine.UI.Image);
         GameObject canvas = TitleScene.Inactive("MainCanvas");
         canvas.AddComponent<CanvasGroup>();
         GameObject root = TitleScene.Child(canvas, "MenuDepthController");
         GameObject home = TitleScene.Child(root, "HomeMenu");
-        foreach (string name in new string[] { "TextValueAtk", "TextValueDef", "TextValueHp" })
-            TitleScene.Child(home, name, text);
+        Children(home, text, "TextValueAtk", "TextValueDef", "TextValueHp");
         TitleScene.Child(home, "TextStatAlert");
         for (int i = 0; i < 2; i++)
         {
@@ -220,8 +271,7 @@ public static class Harness
         string[] res = { "TextGold", "TextStone", "TextRuby" };
         for (int i = 0; i < 3; i++)
             header.resources[i] = TitleScene.Child(panel, res[i], text).GetComponent<UnityEngine.UI.Text>();
-        foreach (string name in new string[] { "TextNickname", "TextLV", "TextExpRate" })
-            TitleScene.Child(panel, name, text);
+        Children(panel, text, "TextNickname", "TextLV", "TextExpRate");
         TitleScene.Child(panel, "ImageExpBar", image);
         canvas.SetActive(true);
     }

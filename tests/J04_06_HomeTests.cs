@@ -35,8 +35,7 @@ public class HomeTests
         T.Child(setting.gameObject, "TextTitle", typeof(UIText)).GetComponent<UIText>().LocaleToken = "token96";
         GameObject row = T.Prefab("Prefabs/StatSummaryItem", typeof(StatSummaryItem));
         T.Child(row, "Image", typeof(Image));
-        T.Child(row, "TextKind", typeof(Text));
-        T.Child(row, "TextValue", typeof(Text));
+        Harness.Children(row, typeof(Text), "TextKind", "TextValue");
         return Harness.Lord(name);
     }
 
@@ -46,11 +45,9 @@ public class HomeTests
             it.Equip = it.Code == 1104 || it.Code == 1202;
     }
 
-    static string Text(Component c, string name) { return ((GameBehaviour)c).FindComponentInChild<Text>(name).text; }
-
     static List<string> Rows<R>(GameBehaviour c, string container) where R : Component
     {
-        return c.FindComponentInChild(container).GetComponentsInChildren<R>().Select(r => Text(r, "TextKind") + " | " + Text(r, "TextValue")).ToList();
+        return c.FindComponentInChild(container).GetComponentsInChildren<R>().Select(r => Harness.Text(r, "TextKind") + " | " + Harness.Text(r, "TextValue")).ToList();
     }
 
     // The menus shown: the home menu and the open menus under Harness.Menus.
@@ -93,7 +90,7 @@ public class HomeTests
 
         fmAbility ab = new fmAbility(lord.Info.Lv, lord.Stat, lord.Items);
         Assert.Equal(new[] { ab.DP_DPS, ab.DP_DEF, ab.DP_HP }.Select(v => v.ToString()),
-            new[] { "TextValueAtk", "TextValueDef", "TextValueHp" }.Select(n => Text(Harness.Home, n)));
+            new[] { "TextValueAtk", "TextValueDef", "TextValueHp" }.Select(n => Harness.Text(Harness.Home, n)));
         Assert.True(ab.DP_DPS > 0 && ab.DP_DEF > 0 && ab.DP_HP > 0);
         EquipSlot[] slots = Harness.Home.GetComponentsInChildren<EquipSlot>();
         Assert.Equal(Color.white, slots[0].FindComponentInChild<Image>("ItemThumb").color);   // the sword
@@ -102,12 +99,12 @@ public class HomeTests
 
         ResourcePanel header = (ResourcePanel)UnityEngine.Object.FindObjectOfType(typeof(ResourcePanel));
         Assert.Equal(new[] { "1.23M", "1000", "500" }, header.resources.Select(r => r.text));
-        Assert.Equal("J4Lord", Text(header, "TextNickname"));
-        Assert.Equal("Lv.1", Text(header, "TextLV"));
-        Assert.Equal("25%", Text(header, "TextExpRate"));
+        Assert.Equal("J4Lord", Harness.Text(header, "TextNickname"));
+        Assert.Equal("Lv.1", Harness.Text(header, "TextLV"));
+        Assert.Equal("25%", Harness.Text(header, "TextExpRate"));
         Assert.Equal(0.25f, header.FindComponentInChild<Image>("ImageExpBar").fillAmount);
-        Assert.Equal("5", Text(points, "Text"));
-        Assert.Equal("2", Text(missions, "Text"));
+        Assert.Equal("5", Harness.Text(points, "Text"));
+        Assert.Equal("2", Harness.Text(missions, "Text"));
         Assert.True(missions.GetComponent<Image>().enabled);
         Assert.Empty(Engine.Errors);
     }
@@ -120,7 +117,7 @@ public class HomeTests
         Harness.Home.GetComponentsInChildren<EquipSlot>()[0].OnClickCurrent();
         Harness.Run(3);
         ItemPreviewScript popup = Harness.Popup<ItemPreviewScript>();
-        string name = Text(popup, "TextItemName");
+        string name = Harness.Text(popup, "TextItemName");
         Assert.Contains("Rune Weapon</color>\n<color=red>Lv.21</color>", name);
         Assert.Contains(">Epic</color>", name);
         Assert.EndsWith("\n<color=#49defd>Water</color>", name);
@@ -196,8 +193,7 @@ public class HomeTests
     {
         GameServer.Lord lord = Enter("J32Lord", EquipSets);
         GameObject info = T.Inactive("LordInfoMenu");
-        foreach (string page in new[] { "Page1", "Page2", "Page3" })
-            T.Child(info, page);
+        Harness.Children(info, null, "Page1", "Page2", "Page3");
         GameObject stat = T.Child(info, "LordStatMenu");
         T.Child(stat, "TextRemainPoints", typeof(Text));
         T.Child(stat, "ButtonSaveStat");
@@ -225,7 +221,7 @@ public class HomeTests
         rows = Rows<StatSummaryItem>(menu, "Page1");
         Assert.Equal(31, rows.Count);
         Assert.Equal(string.Format("Min Damage | {0:0.0}", dic[eOption.MINDAMAGE].Value), rows[0]);
-        Assert.Equal("Stat Points : 4", Text(stat.GetComponent<LordStatMenu>(), "TextRemainPoints"));
+        Assert.Equal("Stat Points : 4", Harness.Text(stat.GetComponent<LordStatMenu>(), "TextRemainPoints"));
         Assert.Equal(0, lord.Stat.Atk);
         Assert.Equal(5, lord.Stat.Point);
         Assert.Empty(Engine.Errors);
@@ -239,11 +235,11 @@ public class HomeTests
         SettingPopup popup = Harness.Popup<SettingPopup>();
         Toggle en = popup.FindComponentInChild<Toggle>("ToggleEnglish"), ko = popup.FindComponentInChild<Toggle>("ToggleKorean");
         Assert.True(en.isOn);
-        Assert.Equal("Attack", Text(popup, "TextTitle"));
+        Assert.Equal("Attack", Harness.Text(popup, "TextTitle"));
         ko.isOn = true;
         Assert.False(en.isOn);
         Assert.Equal(SystemLanguage.Korean, Lang.CurrentLanguage);
-        Assert.Equal("공격력", Text(popup, "TextTitle"));
+        Assert.Equal("공격력", Harness.Text(popup, "TextTitle"));
         Assert.Empty(Engine.Errors);
 
         // kept: a restart with the same data reads it back; fresh data starts in English

@@ -15,48 +15,17 @@ public class InventoryTests
     // Starting items: 1 Normal sword and 2 Normal blessing (equipped), 3/4 Magic, 5/6 Rare (sword, blessing), 7 Epic sword.
     static void RegisterPrefabs()
     {
-        RowPrefab("Prefabs/ItemListItem", typeof(Toggle));
-        RowPrefab("Prefabs/ComposeListItem", typeof(ToggleCustom));
-        GameObject opt = TitleScene.Prefab("Prefabs/ItemOptionItem", typeof(ItemOptionItem));
-        TitleScene.Child(opt, "TextKind", typeof(Text));
-        TitleScene.Child(opt, "TextValue", typeof(Text));
+        Harness.CommonPrefabs();
+        Harness.ItemRow("Prefabs/ItemListItem", typeof(Toggle));
+        Harness.ItemRow("Prefabs/ComposeListItem", typeof(ToggleCustom));
         TitleScene.Popup<MessagePopup>("Prefabs/ConfirmMessagePopup", "contents", "textConfirmBtn");
-        GameObject preview = TitleScene.Popup<ItemPreviewScript>("Prefabs/ItemPreviewPopup").gameObject;
-        Children(preview, typeof(Image), "ItemThumb", "ImageBG", "ImageAncient", "ImageElement");
-        TitleScene.Child(preview, "TextItemName", typeof(Text));
-        TitleScene.Child(preview, "BaseOptContainer");
-        TitleScene.Child(preview, "AddOptContainer", typeof(CommonScrollList));
-        TitleScene.Fields(TitleScene.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
-    }
-
-    static void RowPrefab(string path, Type toggle)
-    {
-        GameObject row = TitleScene.Prefab(path, toggle, typeof(ItemListItem));
-        Children(row, typeof(Image), "Background", "ItemThumb", "ImageElement", "ImageAncient");
-        TitleScene.Child(row, "EquipTag");
-        TitleScene.Child(row, "ImageNew");
-        Action<bool> click = row.GetComponent<ItemListItem>().OnClickItem;
-        if (toggle == typeof(Toggle)) row.GetComponent<Toggle>().onValueChanged.AddListener(click);
-        else row.GetComponent<ToggleCustom>().onValueChanged.AddListener(click);
-    }
-
-    static void Children(GameObject parent, Type type, params string[] names)
-    {
-        foreach (string n in names)
-            TitleScene.Child(parent, n, type);
     }
 
     static InventoryMenuInven Inven()
     {
         RegisterPrefabs();
         GameObject root = TitleScene.Inactive("InventoryMenuInven");
-        root.AddComponent<ToggleGroup>();
-        InventoryMenuInven menu = root.AddComponent<InventoryMenuInven>();
-        TitleScene.Child(root, "CommonScrollList", typeof(CommonScrollList));
-        Children(root, typeof(Text), "TextItemName", "TextBatchSelGrade", "TextItemOwnCount");
-        Children(root, typeof(Image), "ItemThumb", "ImageBG", "ImageElement", "ImageAncient");
-        TitleScene.Child(root, "BaseOptContainer", typeof(GridLayoutGroup));
-        TitleScene.Child(root, "AddOptContainer", typeof(CommonScrollList));
+        InventoryMenuInven menu = Harness.ItemScreen<InventoryMenuInven>(root, "TextBatchSelGrade", "TextItemOwnCount");
         Toggle lockToggle = TitleScene.Child(root, "ToggleLock", typeof(Toggle), typeof(Image)).GetComponent<Toggle>();
         lockToggle.image = lockToggle.GetComponent<Image>();
         lockToggle.onValueChanged.AddListener(menu.OnToggleLock);
@@ -79,8 +48,6 @@ public class InventoryTests
         Harness.Run(3);
     }
 
-    static string Text(GameBehaviour m, string name) { return m.FindComponentInChild<Text>(name).text; }
-
     static Toggle LockToggle(InventoryMenuInven m) { return m.FindComponentInChild<Toggle>("ToggleLock"); }
 
     static List<int> ServerSlots(string lord) { return Harness.Lord(lord).Items.Select(r => r.Slot).ToList(); }
@@ -91,9 +58,9 @@ public class InventoryTests
     static void BatchGrade(InventoryMenuInven m, eGrade grade)
     {
         string label = "~<color=" + ExtensionMethods.fmCommonExtensions.szDicGradeColor[grade] + ">" + grade + "</color>";
-        for (int i = 0; i < 7 && Text(m, "TextBatchSelGrade") != label; i++)
+        for (int i = 0; i < 7 && Harness.Text(m, "TextBatchSelGrade") != label; i++)
             m.OnClickSelectGrade();
-        Assert.Equal(label, Text(m, "TextBatchSelGrade"));
+        Assert.Equal(label, Harness.Text(m, "TextBatchSelGrade"));
     }
 
     [Fact]
@@ -101,7 +68,7 @@ public class InventoryTests
     {
         Harness.Login("j7-player", "J7Lord");
         InventoryMenuInven menu = Inven();
-        Assert.Equal("(7/100)", Text(menu, "TextItemOwnCount"));
+        Assert.Equal("(7/100)", Harness.Text(menu, "TextItemOwnCount"));
         List<rdItem> shown = Slots(menu).Select(s => G.ItemList.Find(r => r.Slot == s)).ToList();
         Assert.Equal(shown.OrderByDescending(r => r.Equip).ThenByDescending(r => r.Grade).ThenByDescending(r => r.Lv), shown);
         Assert.Equal(new[] { true, true, false }, Rows(menu).Take(3).Select(r => r.FindComponentInChild("EquipTag").activeSelf));
@@ -109,12 +76,12 @@ public class InventoryTests
 
         // the Epic sword (Lv 21, ATK 20~32, critical 5) against the equipped Normal one (ATK 4~8, critical 1)
         Select(menu, 7);
-        Assert.StartsWith("<color=#ff0000>Rune Weapon</color>\n<color=red>Lv.21</color>", Text(menu, "TextItemName"));
+        Assert.StartsWith("<color=#ff0000>Rune Weapon</color>\n<color=red>Lv.21</color>", Harness.Text(menu, "TextItemName"));
         ItemOptionItem[] opts = menu.FindComponentInChild("BaseOptContainer").GetComponentsInChildren<ItemOptionItem>();
         Assert.Equal(2, opts.Length);
-        Assert.Equal("ATK", Text(opts[0], "TextKind"));
-        Assert.Equal("20~32 (<color=#50ff2F>+16</color>~<color=#50ff2F>+24</color>)", Text(opts[0], "TextValue"));
-        Assert.EndsWith("(<color=#50ff2F>+4.00</color>)", Text(opts[1], "TextValue"));
+        Assert.Equal("ATK", Harness.Text(opts[0], "TextKind"));
+        Assert.Equal("20~32 (<color=#50ff2F>+16</color>~<color=#50ff2F>+24</color>)", Harness.Text(opts[0], "TextValue"));
+        Assert.EndsWith("(<color=#50ff2F>+4.00</color>)", Harness.Text(opts[1], "TextValue"));
         Assert.True(LockToggle(menu).gameObject.activeSelf);
         Assert.False(LockToggle(menu).isOn);
         Assert.Empty(Engine.Errors);
@@ -135,7 +102,7 @@ public class InventoryTests
         Assert.Equal(new[] { 7, 2 }, Slots(menu).Take(2));
         Assert.Equal(1, Slots(menu).Last());
         Assert.Equal(new[] { true, true, false }, Rows(menu).Take(3).Select(r => r.FindComponentInChild("EquipTag").activeSelf));
-        Assert.StartsWith("<color=#ff0000>Rune Weapon</color>", Text(menu, "TextItemName"));
+        Assert.StartsWith("<color=#ff0000>Rune Weapon</color>", Harness.Text(menu, "TextItemName"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -154,7 +121,7 @@ public class InventoryTests
         Assert.Null(G.ItemList.Find(r => r.Slot == 3));
         Assert.Equal(1001200, G.Gold);
         Assert.Equal(G.Gold, Harness.Lord("J9Lord").Info.Gold);
-        Assert.Equal("(6/100)", Text(menu, "TextItemOwnCount"));
+        Assert.Equal("(6/100)", Harness.Text(menu, "TextItemOwnCount"));
         Harness.RunUntil(delegate { return SellMission("J9Lord") == 1; }, "sell mission counted");
 
         // a locked Rare sword (Lv 11) asks first; cancel keeps it, confirm sells it for 100 x 11 x 3
@@ -191,7 +158,7 @@ public class InventoryTests
         Assert.Equal(new[] { 1, 2, 5, 6, 7 }, ServerSlots("J10Lord"));
         Assert.Equal(new[] { 1, 2, 5, 6, 7 }, G.ItemList.Select(r => r.Slot));
         Assert.Equal(1002400, G.Gold);
-        Assert.Equal("(5/100)", Text(menu, "TextItemOwnCount"));
+        Assert.Equal("(5/100)", Harness.Text(menu, "TextItemOwnCount"));
         Harness.RunUntil(delegate { return SellMission("J10Lord") == 2; }, "sell mission counted by number sold");
         Assert.Equal(2, G.MissionList.Find(r => r.Type == eMission.ITEM_SELL).Condition);
         Assert.Empty(Engine.Errors);
@@ -246,13 +213,9 @@ public class InventoryTests
         group.MultipleSelectionLimit = 2;
         InventoryMenuCompose menu = root.AddComponent<InventoryMenuCompose>();
         TitleScene.Child(root, "CommonScrollList", typeof(CommonScrollList));
-        Children(root, typeof(Image), "ItemThumb", "ImageBG", "ImageElement", "ItemThumb2", "ImageBG2", "ImageElement2");
-        foreach (string cost in new[] { "ComposeGoldCost", "ComposeStoneCost" })
-        {
-            GameObject c = TitleScene.Child(root, cost, typeof(ObtainRewardTextItem));
-            TitleScene.Child(c, "Image", typeof(Image));
-            TitleScene.Child(c, "Text", typeof(Text));
-        }
+        Harness.Children(root, typeof(Image), "ItemThumb", "ImageBG", "ImageElement", "ItemThumb2", "ImageBG2", "ImageElement2");
+        Harness.Cost(root, "ComposeGoldCost");
+        Harness.Cost(root, "ComposeStoneCost");
         root.SetActive(true);
         Harness.RunUntil(delegate { return Rows(menu).Count == 5; }, "unequipped items listed");
 
@@ -260,8 +223,8 @@ public class InventoryTests
         foreach (int slot in new[] { 3, 5 })
             Rows(menu).Find(r => (int)r.GetData() == slot).GetComponent<ToggleCustom>().isOn = true;
         Harness.Run(3);
-        Assert.Equal("-1000", Text(menu.FindComponentInChild<ObtainRewardTextItem>("ComposeGoldCost"), "Text"));
-        Assert.Equal("-10", Text(menu.FindComponentInChild<ObtainRewardTextItem>("ComposeStoneCost"), "Text"));
+        Assert.Equal("-1000", Harness.Text(menu.FindComponentInChild<ObtainRewardTextItem>("ComposeGoldCost"), "Text"));
+        Assert.Equal("-10", Harness.Text(menu.FindComponentInChild<ObtainRewardTextItem>("ComposeStoneCost"), "Text"));
         SeedCombine(success);
         menu.OnClickCompose();
         Harness.RunUntil(delegate { return G.Gold == 999000; }, "combine paid");
@@ -272,8 +235,8 @@ public class InventoryTests
         List<int> left = success ? new List<int> { 1, 2, 4, 6, 7, 8 } : new List<int> { 1, 2, 4, 6, 7 };
         Assert.Equal(left, ServerSlots(name));
         Assert.Equal(left, G.ItemList.Select(r => r.Slot));
-        Harness.RunUntil(delegate { return SlidingTexts().Count > 0; }, "sliding message");
-        Assert.Equal(success ? "Combine succeeded!" : "Combine failed.", SlidingTexts()[0]);
+        Harness.RunUntil(delegate { return Harness.Slides().Length > 0; }, "sliding message");
+        Assert.Equal(success ? "Combine succeeded!" : "Combine failed.", Harness.Slides()[0]);
         Assert.Equal(left.Count - 2, Rows(menu).Count);
         Assert.DoesNotContain(3, Slots(menu));
         Assert.DoesNotContain(5, Slots(menu));
@@ -289,10 +252,5 @@ public class InventoryTests
         else
             Assert.Null(Harness.Popup<PopupWindow>());
         Assert.Empty(Engine.Errors);
-    }
-
-    static List<string> SlidingTexts()
-    {
-        return Immortal<SlidingMsgController>.instance.GetComponentsInChildren<SlidingMsg>().Select(r => r.mMsg.text).ToList();
     }
 }

@@ -13,74 +13,36 @@ public class SmithTests
 {
     static Global G { get { return Singleton<Global>.instance; } }
 
-    static void Kids(GameObject parent, Type type, params string[] names)
-    {
-        foreach (string n in names)
-        {
-            if (type == null) S.Child(parent, n);
-            else S.Child(parent, n, type);
-        }
-    }
-
     // A list row: its component and a Toggle wired to its handler, as the scene wires it.
     static GameObject Row<T>(string path, Func<T, Action<bool>> handler, params string[] texts) where T : Component
     {
         GameObject go = S.Prefab(path, typeof(Toggle), typeof(T));
         go.GetComponent<Toggle>().onValueChanged.AddListener(handler(go.GetComponent<T>()));
-        Kids(go, typeof(Text), texts);
+        Harness.Children(go, typeof(Text), texts);
         return go;
-    }
-
-    // The item detail of the item screens and the preview popup.
-    static void Detail(GameObject go)
-    {
-        Kids(go, typeof(Text), "TextItemName");
-        Kids(go, typeof(Image), "ItemThumb", "ImageBG", "ImageElement", "ImageAncient");
-        S.Child(go, "BaseOptContainer", typeof(GridLayoutGroup));
-        S.Child(go, "AddOptContainer", typeof(CommonScrollList));
-    }
-
-    static T Screen<T>(GameObject go, params string[] texts) where T : InventoryMenuBase
-    {
-        go.AddComponent<ToggleGroup>();
-        S.Child(go, "CommonScrollList", typeof(CommonScrollList));
-        Detail(go);
-        Kids(go, typeof(Text), texts);
-        return go.AddComponent<T>();
-    }
-
-    static void Cost(GameObject parent, string name)
-    {
-        GameObject go = S.Child(parent, name, typeof(ObtainRewardTextItem));
-        Kids(go, typeof(Image), "Image");
-        Kids(go, typeof(Text), "Text");
     }
 
     static void Prefabs()
     {
-        GameObject row = Row<ItemListItem>("Prefabs/ItemListItem", r => r.OnClickItem);
-        Kids(row, typeof(Image), "Background", "ItemThumb", "ImageElement", "ImageAncient");
-        Kids(row, null, "EquipTag", "ImageNew");
-        Kids(S.Prefab("Prefabs/ItemOptionItem", typeof(ItemOptionItem)), typeof(Text), "TextKind", "TextValue");
-        Kids(Row<RemeltItem>("Prefabs/RemeltItem", r => r.OnToggleCurrent, "szKind", "szValue"), typeof(Image), "Image");
+        Harness.CommonPrefabs();
+        Harness.ItemRow("Prefabs/ItemListItem", typeof(Toggle));
+        Harness.Children(Row<RemeltItem>("Prefabs/RemeltItem", r => r.OnToggleCurrent, "szKind", "szValue"), typeof(Image), "Image");
         Row<EnchantChooseItem>("Prefabs/EnchantChooseItem", r => r.OnToggleCurrent, "szKind", "szValue");
         GameObject enchant = S.Popup<EnchantPopup>("Prefabs/EnchantPopup").gameObject;
         enchant.AddComponent<ToggleGroup>();
         S.Child(enchant, "CommonScrollList", typeof(CommonScrollList));
-        Kids(enchant, typeof(Text), "TextInfo");
-        Cost(S.Popup<RemeltReleasePopup>("Prefabs/RemeltReleasePopup").gameObject, "ObtainRewardTextItem");
-        S.Fields(S.Prefab("Prefabs/Common/SlidingMsg", typeof(SlidingMsg)).GetComponent<SlidingMsg>(), "mMsg");
-        Kids(S.Prefab("Prefabs/Common/NotifyMsg", typeof(NotifyMsg)), typeof(Text), "Text");
-        Detail(S.Popup<ItemPreviewScript>("Prefabs/ItemPreviewPopup").gameObject);
-        Kids(S.Prefab("Prefabs/InDunFlag", typeof(Animator), typeof(InDunFlagScript)), typeof(Image), "Image");
+        Harness.Children(enchant, typeof(Text), "TextInfo");
+        Harness.Cost(S.Popup<RemeltReleasePopup>("Prefabs/RemeltReleasePopup").gameObject, "ObtainRewardTextItem");
+        Harness.NotifyMsgPrefab();
+        Harness.InDunFlagPrefab();
         GameObject ancient = S.Child(S.Popup<AncientCraftPopup>("Prefabs/AncientCraftPopup").gameObject, "Craft");
-        Screen<InventoryMenuCraft>(ancient);
+        Harness.ItemScreen<InventoryMenuCraft>(ancient);
         GameObject mythic = S.Child(S.Popup<AncientCraftPopup>("Prefabs/MythicCraftPopup").gameObject, "Craft");
-        Screen<InventoryMenuCraftMythic>(mythic, "TextInfo", "TextButton");
+        Harness.ItemScreen<InventoryMenuCraftMythic>(mythic, "TextInfo", "TextButton");
         foreach (GameObject craft in new[] { ancient, mythic })
         {
-            Cost(craft, "CostGold");
-            Cost(craft, "CostStone");
+            Harness.Cost(craft, "CostGold");
+            Harness.Cost(craft, "CostStone");
         }
     }
 
@@ -103,7 +65,7 @@ public class SmithTests
 
     static string Shown(GameBehaviour row)
     {
-        return row.FindComponentInChild<Text>("szKind").text + row.FindComponentInChild<Text>("szValue").text;
+        return Harness.Text(row, "szKind") + Harness.Text(row, "szValue");
     }
 
     static rdItem Item(int slot)
@@ -114,10 +76,10 @@ public class SmithTests
     static InventoryMenuSmith Smith()
     {
         GameObject go = S.Inactive("InventoryMenuSmith");
-        InventoryMenuSmith smith = Screen<InventoryMenuSmith>(go, "TextInfo");
+        InventoryMenuSmith smith = Harness.ItemScreen<InventoryMenuSmith>(go, "TextInfo");
         S.Child(go, "ImageAddOpt", typeof(ToggleGroup));
         S.Child(go, "ButtonActionReset");
-        Cost(go, "ObtainRewardTextItem");
+        Harness.Cost(go, "ObtainRewardTextItem");
         go.SetActive(true);
         Harness.Run(2);
         return smith;
@@ -285,8 +247,8 @@ public class SmithTests
         go.AddComponent<ToggleGroup>();
         ItemRemeltMenu menu = go.AddComponent<ItemRemeltMenu>();
         S.Child(go, "CommonScrollList", typeof(CommonScrollList));
-        Kids(go, typeof(Text), "TextDesc", "TextButton");
-        Kids(go, typeof(Image), "ItemThumb", "ImageBG");
+        Harness.Children(go, typeof(Text), "TextDesc", "TextButton");
+        Harness.Children(go, typeof(Image), "ItemThumb", "ImageBG");
         S.Child(go, "TextContainer", typeof(ToggleGroup));
         S.Child(go, "Tab");
         go.SetActive(true);

@@ -204,8 +204,7 @@ public class BattleTests
             Enter("J19Lord", l => { l.Info.Lv = 2; l.Info.Floor = 40; });
             MazeMenu maze = Maze();
             GameObject row = T.Prefab("Prefabs/RankListItem", typeof(RankListItem));
-            foreach (string name in new[] { "TextRank", "TextUserName", "TextFloor" })
-                T.Child(row, name, typeof(Text));
+            Harness.Children(row, typeof(Text), "TextRank", "TextUserName", "TextFloor");
             MazeRankMenu rank = Screen<MazeRankMenu>("MazeRankMenu", "TextSelUser:Text", "TextRank:Text", "TextUserName:Text", "TextFloor:Text");
             T.Child(rank.gameObject, "CommonScrollList").AddComponent<CommonScrollList>();
             for (int part = 0; part < 2; part++)

@@ -37,8 +37,7 @@ public class DungeonTests
     {
         GameObject go = TitleScene.Inactive("ExploreChooseAreaMenu");
         ExploreMenu explore = go.AddComponent<ExploreMenu>();
-        foreach (string n in new string[] { "TextLevel", "TextSelMapName", "TextBattleCount" })
-            TitleScene.Child(go, n, typeof(Text));
+        Harness.Children(go, typeof(Text), "TextLevel", "TextSelMapName", "TextBattleCount");
         GameObject map = TitleScene.Child(go, "MapScrollable", typeof(ScrollSnapRect));
         TitleScene.Child(go, "ButtonToLeft");
         TitleScene.Child(go, "ButtonToRight");
@@ -51,25 +50,16 @@ public class DungeonTests
         TitleScene.Child(dun, "ImageOpen");
         go.transform.SetParent(Harness.Menus);
 
-        GameObject flag = TitleScene.Prefab("Prefabs/InDunFlag", typeof(InDunFlagScript), typeof(Animator));
-        TitleScene.Child(flag, "Image", typeof(Image));
+        Harness.InDunFlagPrefab();
         GameObject reset = TitleScene.Popup<DungeonResetPopup>("Prefabs/DungeonResetPopup").gameObject;
-        foreach (string n in new string[] { "ButtonConfirmGold", "ButtonConfirmFree", "ButtonConfirmRuby" })
-            TitleScene.Child(reset, n);
-        Cost(reset, "ObtainRewardTextItemGold");
-        Cost(reset, "ObtainRewardTextItemRuby");
+        Harness.Children(reset, null, "ButtonConfirmGold", "ButtonConfirmFree", "ButtonConfirmRuby");
+        Harness.Cost(reset, "ObtainRewardTextItemGold");
+        Harness.Cost(reset, "ObtainRewardTextItemRuby");
         TitleScene.Child(reset, "Toggle", typeof(Toggle));
         GameObject door = TitleScene.Popup<SecretDoorPopup>("Prefabs/SecretDoorPopup").gameObject;
         TitleScene.Child(door, "TextNotAvailAd");
-        Cost(door, "ObtainRewardTextItem");
+        Harness.Cost(door, "ObtainRewardTextItem");
         return explore;
-    }
-
-    static void Cost(GameObject popup, string name)
-    {
-        GameObject c = TitleScene.Child(popup, name, typeof(ObtainRewardTextItem));
-        TitleScene.Child(c, "Image", typeof(Image));
-        TitleScene.Child(c, "Text", typeof(Text));
     }
 
     // The dungeon's flags by place, "x" marking a cleared one: "1x 2".

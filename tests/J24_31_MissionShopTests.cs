@@ -22,25 +22,16 @@ public class MissionShopTests
         T.Child(row, "ButtonComplete", typeof(Image), typeof(Button));
         T.Child(row, "TextContents", typeof(Text));
         T.Child(row, "TextProcess", typeof(Text));
-        Reward(row, "ObtainRewardTextItemReward");
-        Reward(T.Popup<MissionCompletePopup>("Prefabs/MissionCompletePopup").gameObject, "ObtainRewardTextItem");
+        Harness.Cost(row, "ObtainRewardTextItemReward");
+        Harness.Cost(T.Popup<MissionCompletePopup>("Prefabs/MissionCompletePopup").gameObject, "ObtainRewardTextItem");
         T.Child(T.Prefab("Prefabs/MailListItem", typeof(MailListItem)), "TextContents", typeof(Text));
         foreach (string path in new[] { "Prefabs/PointShopListItem", "Prefabs/GoodsShopListItem" })
         {
             row = T.Prefab(path, typeof(ShopListItem));
-            foreach (string image in new[] { "ImageFrame", "ImageThumb", "ImageIcon", "ImageGoods" })
-                T.Child(row, image, typeof(Image));
-            T.Child(row, "TextName", typeof(Text));
-            T.Child(row, "TextPrice", typeof(Text));
+            Harness.Children(row, typeof(Image), "ImageFrame", "ImageThumb", "ImageIcon", "ImageGoods");
+            Harness.Children(row, typeof(Text), "TextName", "TextPrice");
         }
         return Harness.Lord(name);
-    }
-
-    static void Reward(GameObject parent, string name)
-    {
-        GameObject go = T.Child(parent, name, typeof(ObtainRewardTextItem));
-        T.Child(go, "Image", typeof(Image));
-        T.Child(go, "Text", typeof(Text));
     }
 
     // A screen root with its component and named children (name or name:Type), activated.
@@ -69,8 +60,6 @@ public class MissionShopTests
         bottom.SetActive(true);
         return badge.GetComponent<RedAlertScript>();
     }
-
-    static string Text(GameBehaviour c, string name) { return c.FindComponentInChild<Text>(name).text; }
 
     static List<MissionListItem> Rows(MissionMenu menu) { return menu.GetComponentsInChildren<MissionListItem>().ToList(); }
 
@@ -102,20 +91,20 @@ public class MissionShopTests
         MissionMenu menu = Missions();
         Harness.Run(3);
         Assert.Equal(9, Rows(menu).Count);
-        Assert.Equal("0/3", Text(Row(menu, 1), "TextProcess"));
-        Assert.Equal("-10", Text(menu, "TextNeedRuby"));
-        Assert.StartsWith("Refreshes 3/3, next in 23h 5", Text(menu, "TextNotAvailAds"));
+        Assert.Equal("0/3", Harness.Text(Row(menu, 1), "TextProcess"));
+        Assert.Equal("-10", Harness.Text(menu, "TextNeedRuby"));
+        Assert.StartsWith("Refreshes 3/3, next in 23h 5", Harness.Text(menu, "TextNotAvailAds"));
 
         // refresh time passed: fetched again
         menu.gameObject.SetActive(false);
         G.MissionBase = new rdMissionBase() { RemainSec = 0, RefreshCnt = 3 };
         menu.gameObject.SetActive(true);
-        Harness.RunUntil(() => Rows(menu).Count == 9 && Text(Row(menu, 1), "TextProcess") == "2/3", "fetched list");
+        Harness.RunUntil(() => Rows(menu).Count == 9 && Harness.Text(Row(menu, 1), "TextProcess") == "2/3", "fetched list");
         MissionListItem explore = Row(menu, 3), maze = Row(menu, 4);
-        Assert.Equal("Win 3 explore battles", Text(explore, "TextContents"));
-        Assert.Equal(" +180", Text(explore, "Text"));   // LEVELPER 20% of Lv 3's 900 EXP
+        Assert.Equal("Win 3 explore battles", Harness.Text(explore, "TextContents"));
+        Assert.Equal(" +180", Harness.Text(explore, "Text"));   // LEVELPER 20% of Lv 3's 900 EXP
         Assert.False(explore.FindComponentInChild("ButtonComplete").activeSelf);
-        Assert.Equal(" +5", Text(maze, "Text"));
+        Assert.Equal(" +5", Harness.Text(maze, "Text"));
         Assert.True(maze.FindComponentInChild("ButtonComplete").activeSelf);
         Assert.Equal(9, ((rdMission)Rows(menu).Last().GetData()).Code);
         Assert.True(G.MissionRefreshRemainTime.TotalHours > 23);
@@ -130,7 +119,7 @@ public class MissionShopTests
         lord.Missions.Find(r => r.Code == 6).Condition = 1;
         G.MissionList.Find(r => r.Code == 6).Condition = 1;
         RedAlertScript badge = Badge();
-        Assert.Equal("1", Text(badge, "Text"));
+        Assert.Equal("1", Harness.Text(badge, "Text"));
 
         MissionMenu menu = Missions();
         Harness.Run(3);
@@ -158,12 +147,12 @@ public class MissionShopTests
         G.MissionList.Find(r => r.Code == 1).Condition = 2;
         MissionMenu menu = Missions();
         Harness.Run(3);
-        Assert.Equal("2/3", Text(Row(menu, 1), "TextProcess"));
+        Assert.Equal("2/3", Harness.Text(Row(menu, 1), "TextProcess"));
 
         menu.OnClickRefresh("Free");
         Harness.RunUntil(() => G.MissionBase.RefreshCnt == 2 && Rows(menu).Count == 9, "free refresh");
         Harness.Run(2);
-        Assert.Equal("0/3", Text(Row(menu, 1), "TextProcess"));
+        Assert.Equal("0/3", Harness.Text(Row(menu, 1), "TextProcess"));
         Assert.Equal(2, lord.RefreshCnt);
         Assert.Equal(500, G.Ruby);
 
@@ -172,7 +161,7 @@ public class MissionShopTests
         Assert.Equal(490, lord.Info.Ruby);
         Assert.Equal(2, lord.RefreshCnt);
         Assert.Equal(9, Rows(menu).Count);
-        Assert.StartsWith("Refreshes 2/3", Text(menu, "TextNotAvailAds"));
+        Assert.StartsWith("Refreshes 2/3", Harness.Text(menu, "TextNotAvailAds"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -187,7 +176,7 @@ public class MissionShopTests
         // combine (target 1), sell 2 (target 2), explore (target 3): two reached
         Immortal<MissionChecker>.instance.Hash(eMission.Combine, 0, eMission.ITEM_SELL, 2, eMission.ExploreClear, 0);
         Assert.Equal(new[] { 1, 2, 1 }, new[] { client(7), client(2), client(3) });
-        Assert.Equal("2", Text(badge, "Text"));
+        Assert.Equal("2", Harness.Text(badge, "Text"));
         Harness.RunUntil(() => server(7) == 1 && server(2) == 2 && server(3) == 1, "server keeps the counters");
         Harness.RunUntil(() => Harness.Slides().Length == 2, "mission complete messages");
         Assert.All(Harness.Slides(), s => Assert.Equal("Mission complete!", s));
@@ -212,8 +201,8 @@ public class MissionShopTests
         Harness.RunUntil(() => menu.GetComponentsInChildren<MailListItem>().Length == 2, "mail rows");
         Harness.Run(2);
         MailListItem[] rows = menu.GetComponentsInChildren<MailListItem>();
-        Assert.Equal("{\"Name\":\"J28Other\",\"Result\":0,\"Point\":-5}", Text(rows[0], "TextContents"));
-        Assert.Contains("\"Name\":\"J28Rival\"", Text(rows[1], "TextContents"));
+        Assert.Equal("{\"Name\":\"J28Other\",\"Result\":0,\"Point\":-5}", Harness.Text(rows[0], "TextContents"));
+        Assert.Contains("\"Name\":\"J28Rival\"", Harness.Text(rows[1], "TextContents"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -227,8 +216,8 @@ public class MissionShopTests
 
         // gold pack for 10 rubies
         ShopListItem gold = ShopRow(menu, 5);
-        Assert.Equal("10000 Gold Pack", Text(gold, "TextName"));
-        Assert.Equal("10", Text(gold, "TextPrice"));
+        Assert.Equal("10000 Gold Pack", Harness.Text(gold, "TextName"));
+        Assert.Equal("10", Harness.Text(gold, "TextPrice"));
         gold.OnClickPurchase();
         Harness.RunUntil(() => G.Ruby == 490, "gold pack");
         Assert.Equal(1010000, G.Gold);
@@ -261,8 +250,8 @@ public class MissionShopTests
         Harness.Run(3);
         ShopListItem ruby = ShopRow(menu, 1);
         Assert.Equal(2, menu.GetComponentsInChildren<ShopListItem>().Length);
-        Assert.Equal("ruby_100 ", Text(ruby, "TextName"));
-        Assert.Equal("USD 1.00", Text(ruby, "TextPrice"));
+        Assert.Equal("ruby_100 ", Harness.Text(ruby, "TextName"));
+        Assert.Equal("USD 1.00", Harness.Text(ruby, "TextPrice"));
 
         // not paid: the store's error and a cancel
         lord.IabToken = "stale";
@@ -311,7 +300,7 @@ public class MissionShopTests
         }
         root.SetActive(true);
         Harness.Run(2);
-        Assert.Equal("Stat Points : 5", Text(menu, "TextRemainPoints"));
+        Assert.Equal("Stat Points : 5", Harness.Text(menu, "TextRemainPoints"));
 
         rows["ATK"].OnClickMinus();   // nothing added yet: no effect
         rows["ATK"].OnClickPlus();
@@ -319,8 +308,8 @@ public class MissionShopTests
         rows["ATK"].OnClickMinus();
         rows["HP"].OnClickPlus();
         Harness.Run(2);
-        Assert.Equal("Stat Points : 3", Text(menu, "TextRemainPoints"));
-        Assert.Equal("1", Text(rows["ATK"], "TextStatLV"));
+        Assert.Equal("Stat Points : 3", Harness.Text(menu, "TextRemainPoints"));
+        Assert.Equal("1", Harness.Text(rows["ATK"], "TextStatLV"));
         Assert.True(rows["ATK"].FindComponentInChild("ButtonMinus").activeSelf);
 
         menu.OnClickSave();
@@ -328,7 +317,7 @@ public class MissionShopTests
         Assert.Equal(new[] { 1, 0, 1, 3 }, new[] { lord.Stat.Atk, lord.Stat.Def, lord.Stat.Hp, lord.Stat.Point });
         Assert.Equal(1, G.LordStat.Atk);
         Assert.Equal(1, G.LordStat.Hp);
-        Assert.Equal("1", Text(rows["HP"], "TextStatLV"));
+        Assert.Equal("1", Harness.Text(rows["HP"], "TextStatLV"));
         Assert.False(rows["HP"].FindComponentInChild("ButtonMinus").activeSelf);
         Assert.True(menu.FindComponentInChild("ButtonSaveStat").activeSelf);
         Assert.Empty(Engine.Errors);

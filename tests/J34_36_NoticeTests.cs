@@ -82,7 +82,7 @@ public class NoticeTests
     {
         Harness.Login("j35-player", "J35Lord");
         Harness.BattleScene();
-        TitleScene.Child(TitleScene.Prefab("Prefabs/Common/NotifyMsg", typeof(NotifyMsg)), "Text", typeof(Text));
+        Harness.NotifyMsgPrefab();
         Transform notices = Immortal<NotifyMsgController>.instance.transform;
 
         // own: an Epic item among a won battle's drops
