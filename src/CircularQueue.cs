@@ -3,7 +3,6 @@
  * puts the given items at the head, in their order, so they come out next; on a full queue each one
  * replaces the newest entry.
  */
-using System;
 using System.Collections.Generic;
 
 public class CircularQueue<T>
@@ -47,9 +46,6 @@ public class CircularQueue<T>
 
     public T Dequeue()
     {
-        if (count == 0)
-            throw new InvalidOperationException("Queue empty");
-
         T item = buffer[head];
         buffer[head] = default(T);
         head = (head + 1) % buffer.Length;

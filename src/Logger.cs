@@ -1,14 +1,12 @@
 /*
  * Writes log lines to the console through Debug.Log. Log is static and is also called from socket
- * threads, so each line is written under a lock and never touches the instance.
+ * threads, so it never touches the instance.
  */
 using System;
 using UnityEngine;
 
 public class Logger : Immortal<Logger>
 {
-    static readonly object sync = new object();
-
     /// <summary>
     /// Called first at start-up on the main thread. The error-response handler is created here too,
     /// so it exists before any connection can report an error from a socket thread.
@@ -21,9 +19,6 @@ public class Logger : Immortal<Logger>
 
     public static void Log(object msg)
     {
-        lock (sync)
-        {
-            Debug.Log(msg);
-        }
+        Debug.Log(msg);
     }
 }

@@ -18,7 +18,6 @@ public class encItem
 
     public bool Equip
     {
-        get { return Decode().Equip; }
         set
         {
             rdItem item = Decode();

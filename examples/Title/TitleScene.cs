@@ -84,8 +84,7 @@ public static class TitleScene
     }
 
     // Registers a popup prefab: Canvas and CanvasGroup (PopupManager needs them), the popup's component, and a
-    // child per named field of it holding a component of the field's type (Text, InputField, ...) or, for a
-    // GameObject field, the child itself.
+    // child per named field of it holding a component of the field's type (Text, InputField, ...).
     public static T Popup<T>(string path, params string[] fields) where T : Component
     {
         T c = Prefab(path, typeof(Canvas), typeof(CanvasGroup), typeof(T)).GetComponent<T>();
@@ -98,11 +97,9 @@ public static class TitleScene
     {
         foreach (string name in fields)
         {
-            FieldInfo f = null;
-            for (Type t = c.GetType(); f == null && t != null; t = t.BaseType)
-                f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            FieldInfo f = c.GetType().GetField(name);
             GameObject child = Child(c.gameObject, name);
-            f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)child : child.AddComponent(f.FieldType));
+            f.SetValue(c, child.AddComponent(f.FieldType));
         }
     }
 

@@ -616,7 +616,7 @@ namespace GameServer
         FmPacket BuyGood(Lord l, PT_CG_Shop_BuyGood_RQ rq)
         {
             fmDataShop row = Table.Find<fmDataShop>(rq.m_nCode);
-            if (row == null || row.m_eFinance == eFinance._A || !Pay(l, row.m_eFinance, (int)row.m_fNeed))
+            if (row == null || !Pay(l, row.m_eFinance, (int)row.m_fNeed))
                 return Fail(rq, Refused);
             PT_CG_Shop_BuyGood_RS rs = new PT_CG_Shop_BuyGood_RS() { m_stats = l.Stat, m_rdLordInfo = l.Info };
             rs.m_item = Grant(l, row);

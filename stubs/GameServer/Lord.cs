@@ -239,7 +239,6 @@ namespace GameServer
             {
                 case eFinance.gold: return Charge(l, amount, 0, 0);
                 case eFinance.ruby: return Charge(l, 0, amount, 0);
-                case eFinance.magicStone: return Charge(l, 0, 0, amount);
                 case eFinance._E:
                     if (l.Points < amount)
                         return false;

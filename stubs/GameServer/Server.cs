@@ -71,7 +71,7 @@ namespace GameServer
         /// <summary>
         /// Port 0 picks a free port; the chosen ports can be read after Start.
         /// </summary>
-        public Server(int authPort = 18920, int gamePort = 0, int chatPort = 0, string notice = "")
+        public Server(int authPort, int gamePort, int chatPort, string notice)
         {
             this.authPort = authPort;
             this.gamePort = gamePort;

@@ -3,7 +3,6 @@
  *   Engine.RunFrame()                  one frame: calls queued for this frame, Start, Update, due Invokes,
  *                                      coroutines, iTween, LateUpdate, due Destroys, then a pending LoadLevel.
  *                                      Time advances by Engine.step (1/30 s) times Time.timeScale first.
- *   Engine.RunFrames(int count)        count frames.
  *   Engine.Reset()                     destroys every object (OnDisable/OnDestroy run), forgets prefabs and scenes,
  *                                      clears coroutines, invokes, tweens, time, PlayerPrefs cache, Errors, and
  *                                      the stand-in settings below (persistentDataPath is kept).
@@ -14,7 +13,6 @@
  *   Engine.RegisterScene(name, build)  Application.LoadLevel(name) runs build after clearing the old scene.
  *   Engine.Errors                      exceptions thrown by game code the engine called (messages, coroutines,
  *                                      tweens, queued calls); each is also logged.
- *   Engine.QuitRequested               set by Application.Quit.
  * Other stand-in-only settings: Application.persistentDataPath and Application.systemLanguage setters,
  * PlayGameServices.localPlayerId (sign-in), GoogleIAB.paid (store).
  */
@@ -28,7 +26,6 @@ namespace UnityEngine
     {
         public static float step = 1f / 30f;
         public static List<Exception> Errors = new List<Exception>();
-        public static bool QuitRequested;
 
         internal static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -49,11 +46,6 @@ namespace UnityEngine
 
         // Runs action at the start of the next frame (plug-in callbacks that Unity delivers later).
         internal static void Later(Action action) { later.Add(action); }
-
-        public static void RunFrames(int count)
-        {
-            for (int i = 0; i < count; i++) RunFrame();
-        }
 
         public static void RunFrame()
         {
@@ -146,7 +138,6 @@ namespace UnityEngine
             PlayerPrefs.Forget();
             Prime31.GoogleIAB.StandInReset();
             Errors.Clear();
-            QuitRequested = false;
         }
     }
 }

@@ -17,7 +17,7 @@ using UnityEngine;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Finished }
 
     public class ShowOptions
     {
@@ -46,7 +46,7 @@ namespace Prime31
 
     public class GooglePurchase
     {
-        public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+        public enum GooglePurchaseState { Purchased }
 
         public string productId { get; internal set; }
         public GooglePurchaseState purchaseState { get; internal set; }
@@ -180,9 +180,8 @@ public class EMTransition : MonoBehaviour
     public delegate void onCompleteEvent();
 
     public float duration = 1f;
-    Texture2D gradation;
 
-    public void SetGradationTexture(Texture2D tex) { gradation = tex; }
+    public void SetGradationTexture(Texture2D tex) { }
 
     public void NormalPlay(onCompleteEvent onComplete) { StartCoroutine(Play(onComplete)); }
 
@@ -198,19 +197,12 @@ public class EMTransition : MonoBehaviour
 public class ScrollSnapRect : MonoBehaviour
 {
     public event Action<int> onPageChanging;
-    int page;
-
-    public int CurrentPage { get { return page; } }
 
     // What the scene's page arrows and a swipe do.
-    public void SetPage(int newPage)
+    public void SetPage(int page)
     {
-        page = newPage;
         if (onPageChanging != null) onPageChanging(page);
     }
-
-    public void NextScreen() { SetPage(page + 1); }
-    public void PreviousScreen() { SetPage(page - 1); }
 }
 
 public static class iTween
@@ -283,20 +275,15 @@ public static class iTween
             bool local = a["islocal"] is bool && (bool)a["islocal"];
             Vector3 p = local ? tr.localPosition : tr.position;
             if (a.Contains("position")) p = (Vector3)a["position"];
-            p.x = Get(a, "x", p.x);
             p.y = Get(a, "y", p.y);
-            p.z = Get(a, "z", p.z);
             if (local) tr.localPosition = p; else tr.position = p;
         }
         else if (a.Contains("onupdate"))
-        {
-            GameObject receiver = a["onupdatetarget"] as GameObject;
-            (receiver != null ? receiver : t.target).Deliver((string)a["onupdate"], a["to"], true);
-        }
+            t.target.Deliver((string)a["onupdate"], a["to"], true);
         if (a.Contains("oncomplete"))
         {
             GameObject receiver = a["oncompletetarget"] as GameObject;
-            (receiver != null ? receiver : t.target).Deliver((string)a["oncomplete"], a["oncompleteparams"], a.Contains("oncompleteparams"));
+            (receiver != null ? receiver : t.target).Deliver((string)a["oncomplete"], null, false);
         }
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     public struct Vector3
@@ -31,7 +30,6 @@ namespace UnityEngine
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     public struct Color
@@ -45,8 +43,8 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public float width, height;
+        public Rect(float width, float height) { this.width = width; this.height = height; }
         public Vector2 size { get { return new Vector2(width, height); } }
     }
 
@@ -61,13 +59,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        static int m_Seed;
 
-        public static int seed
-        {
-            get { return m_Seed; }
-            set { m_Seed = value; rng = new System.Random(value); }
-        }
+        public static int seed { set { rng = new System.Random(value); } }
 
         // The upper bound is exclusive for ints and inclusive for floats, as in Unity.
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
@@ -76,25 +69,18 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get { return (float)Rt.now; } }
         public static float deltaTime { get { return Rt.delta; } }
         public static int frameCount { get { return Rt.frame; } }
         public static float realtimeSinceStartup { get { return (float)Engine.clock.Elapsed.TotalSeconds; } }
-        public static float timeScale { get { return Rt.timeScale; } set { Rt.timeScale = value; } }
+        public static float timeScale { set { Rt.timeScale = value; } }
     }
 
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
-    // Unity's names and values.
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
-    }
+    // Unity's values.
+    public enum SystemLanguage { English = 10, Korean = 23 }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -105,7 +91,6 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
     }
 
@@ -139,7 +124,6 @@ namespace UnityEngine
         public static void Quit()
         {
             Debug.Log("Application.Quit");
-            Engine.QuitRequested = true;
         }
     }
 
@@ -203,25 +187,13 @@ namespace UnityEngine
             if (type == typeof(Texture2D)) return new Texture2D(name);
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
-                string file = FindFile(path);
-                if (file != null) return new TextAsset(name, File.ReadAllBytes(file));
+                string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path);
+                if (File.Exists(file)) return new TextAsset(name, File.ReadAllBytes(file));
             }
             return null;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-
-        // Resources/<path> beside the program, with any extension or none.
-        static string FindFile(string path)
-        {
-            string full = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path);
-            if (File.Exists(full)) return full;
-            string dir = Path.GetDirectoryName(full);
-            if (!Directory.Exists(dir)) return null;
-            string[] files = Directory.GetFiles(dir, Path.GetFileName(full) + ".*");
-            Array.Sort(files, StringComparer.Ordinal);
-            return files.Length > 0 ? files[0] : null;
-        }
     }
 
     public class TextAsset : Object
@@ -235,7 +207,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         internal Sprite(string name) { m_Name = name; }
-        public Rect rect { get { return new Rect(0f, 0f, 64f, 64f); } }
+        public Rect rect { get { return new Rect(64f, 64f); } }
     }
 
     public class Texture2D : Object

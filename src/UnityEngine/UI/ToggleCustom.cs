@@ -18,7 +18,6 @@ namespace UnityEngine.UI
 
         public ToggleGroupCustom group
         {
-            get { return m_Group; }
             set { SetToggleGroup(value, true); }
         }
 

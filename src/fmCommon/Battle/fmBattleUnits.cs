@@ -19,7 +19,6 @@ namespace fmCommon.Battle
 			MinAtk = (int)dic[eOption.MinAttackStep].Value + bonus;
 			MaxAtk = (int)dic[eOption.MaxAttackStep].Value + bonus;
 			Def = ability.DP_DEF;
-			Element = (eElement)(int)dic[eOption.PrimaryElement].Value;
 
 			CriRate = (int)dic[eOption.CRIPROB].Value;
 			ExtraRate = (int)dic[eOption.ExtraChance].Value;
@@ -40,14 +39,13 @@ namespace fmCommon.Battle
 	/// </summary>
 	public class fmBattleMonster : fmBattleUnit
 	{
-		public fmBattleMonster(int level, int rareLv, eElement element)
+		public fmBattleMonster(int level, int rareLv)
 		{
 			int rate = 100 + 25 * rareLv;
 			MaxHp = (40 + 20 * level) * rate / 100;
 			MinAtk = (3 + 2 * level) * rate / 100;
 			MaxAtk = (5 + 2 * level) * rate / 100;
 			Def = level * rate / 100;
-			Element = element;
 		}
 	}
 
@@ -58,17 +56,20 @@ namespace fmCommon.Battle
 	{
 		public static fmBattleMonster ToBattleMon(this fmDataMonster mon)
 		{
-			return new fmBattleMonster(mon.m_nLv, mon.m_eRareLv, mon.m_eElement);
+			return new fmBattleMonster(mon.m_nLv, mon.m_eRareLv);
 		}
 
 		public static fmBattleMonster ToGoblin(this fmDataMonster mon, int level)
 		{
-			return new fmBattleMonster(level, mon.m_eRareLv, mon.m_eElement);
+			return new fmBattleMonster(level, mon.m_eRareLv);
 		}
 
+		/// <summary>
+		/// The element does not change how a battle goes.
+		/// </summary>
 		public static fmBattleMonster ToDragon(this fmDataMonster mon, int level, eElement element)
 		{
-			return new fmBattleMonster(level, mon.m_eRareLv, element);
+			return new fmBattleMonster(level, mon.m_eRareLv);
 		}
 	}
 }

@@ -9,7 +9,6 @@ namespace fmCommon.Battle.Base
 		public int MinAtk;
 		public int MaxAtk;
 		public int Def;
-		public eElement Element;
 
 		/// <summary>A blow is a critical and deals double.</summary>
 		public int CriRate;
