@@ -5,6 +5,7 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
+using ExtensionMethods;
 
 public class CommonScrollList : GameBehaviour
 {
@@ -27,9 +28,7 @@ public class CommonScrollList : GameBehaviour
 
     public GameObject AddItem(string prefabName, object data = null)
     {
-        GameObject obj = Instantiate(Resources.Load(prefabName)) as GameObject;
-        obj.transform.SetParent(transform);
-        obj.transform.localScale = Vector3.one;
+        GameObject obj = this.LoadPrefab(prefabName, transform);
 
         if (data != null)
             obj.SendMessage("InitUIData", data);

@@ -111,7 +111,7 @@ namespace GameServer
             Account a = c.Account != null ? c.Account : ByToken(rq.m_strToken);
             if (a == null || a.Lord != null || string.IsNullOrEmpty(rq.m_strName))
                 return Fail(rq, Refused);
-            if (lords.Exists(r => r.Info.Name == rq.m_strName))
+            if (FindLord(rq.m_strName) != null)
                 return Fail(rq, eErrorCode.Lord_AlreadyExistName);
             Lord l = NewLord(rq.m_strName);
             lords.Add(l);
@@ -171,12 +171,12 @@ namespace GameServer
             rdItem b = Item(l, rq.m_nOtherItemSlot);
             if (a == null || b == null || a == b || a.Equip || b.Equip)
                 return Fail(rq, Refused);
-            if (!Charge(l, Formula.theFormula.NeedGoldToCombine, 0, Formula.theFormula.NeedStoneToCombine))
+            Formula f = Formula.theFormula;
+            if (!Charge(l, f.NeedGoldToCombine, 0, f.NeedStoneToCombine))
                 return Fail(rq, Refused);
             l.Items.Remove(a);
             l.Items.Remove(b);
 
-            Formula f = Formula.theFormula;
             int rate = a.Grade == eGrade.Normal ? f.RateCombineNormal : a.Grade == eGrade.Magic ? f.RateCombineMagic : a.Grade == eGrade.Rare ? f.RateCombineRare : f.RateCombineEpic;
             PT_CG_Item_UseCombineCube_RS rs = new PT_CG_Item_UseCombineCube_RS() { m_rdLordInfo = l.Info, m_isSuccess = rnd.Next(100) < rate };
             if (rs.m_isSuccess)
@@ -299,7 +299,7 @@ namespace GameServer
 
         FmPacket GetLord(Lord l, PT_CG_Lord_GetLord_RQ rq)
         {
-            Lord other = lords.Find(r => r.Info.Name == rq.Name);
+            Lord other = FindLord(rq.Name);
             if (other == null)
                 return Fail(rq, Refused);
             return new PT_CG_Lord_GetLord_RS() { Lv = other.Info.Lv, Items = other.Items.FindAll(r => r.Equip) };

@@ -449,6 +449,20 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines) if (object.ReferenceEquals(c.owner, b)) c.done = true;
         }
 
+        // The first step of a destroy: OnDisable if the behaviour was live.
+        static void Disable(MonoBehaviour b)
+        {
+            if (b != null && b.live) { b.live = false; Call(b, "OnDisable", null, false); }
+        }
+
+        // The second step: OnDestroy if it woke, and its coroutines stop.
+        static void Teardown(MonoBehaviour b)
+        {
+            if (b == null) return;
+            if (b.awoken) Call(b, "OnDestroy", null, false);
+            StopCoroutines(b);
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj == null || obj.dying) return;
@@ -457,28 +471,17 @@ namespace UnityEngine
             if (go == null)
             {
                 Component c = obj as Component;
-                MonoBehaviour b = obj as MonoBehaviour;
-                if (b != null && b.live) { b.live = false; Call(b, "OnDisable", null, false); }
-                if (b != null && b.awoken) Call(b, "OnDestroy", null, false);
-                if (b != null) StopCoroutines(b);
+                Disable(obj as MonoBehaviour);
+                Teardown(obj as MonoBehaviour);
                 if (c != null) c.gameObject.components.Remove(c);
                 obj.destroyed = true;
                 return;
             }
             List<GameObject> all = Subtree(go, false);
             foreach (GameObject g in all)
-                foreach (Component c in g.components.ToArray())
-                {
-                    MonoBehaviour b = c as MonoBehaviour;
-                    if (b != null && b.live) { b.live = false; Call(b, "OnDisable", null, false); }
-                }
+                foreach (Component c in g.components.ToArray()) Disable(c as MonoBehaviour);
             foreach (GameObject g in all)
-                foreach (Component c in g.components.ToArray())
-                {
-                    MonoBehaviour b = c as MonoBehaviour;
-                    if (b != null && b.awoken) Call(b, "OnDestroy", null, false);
-                    if (b != null) StopCoroutines(b);
-                }
+                foreach (Component c in g.components.ToArray()) Teardown(c as MonoBehaviour);
             Transform p = go.transform.m_Parent;
             if (p != null) p.children.Remove(go.transform);
             go.transform.m_Parent = null;
