@@ -270,6 +270,7 @@ public class InventoryMenuSmith : InventoryMenuBase {
 	/// </summary>
 	void onSelectItem(fmCommon.rdItem item)
 	{
+		item = Singleton<Global>.instance.ItemList.Find(r => r.Slot == item.Slot);
 		selItems.Clear();
 		selItems.Add(item);
 		

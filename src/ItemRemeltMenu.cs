@@ -158,6 +158,7 @@ public class ItemRemeltMenu : AnimationMenuBase {
 	void onSelectItem(fmCommon.rdItem item)
 	{
 		selItem = item;
+		remeltIndex = 0;
 		if (item.AddOpts.Exists(r=>r.Remelt == true) )
 		{
 			isLimitedRemelt = true;
@@ -202,6 +203,7 @@ public class ItemRemeltMenu : AnimationMenuBase {
 							if (pt2 != null)
 							{
 								Singleton<Global>.instance.UpdateItem(pt2.m_rdItem);
+								Singleton<Global>.instance.SetData(pt2.m_rdLordInfo);
 								isLimitedRemelt = true;
 								UpdateSelItemDesc(pt2.m_rdItem);
 							}

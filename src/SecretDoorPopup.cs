@@ -26,8 +26,7 @@ public class SecretDoorPopup : PopupWindow
 
 	protected override void DirtyUpdate()
 	{
-		// The not-available text is shown while the video ad reports ready, exactly as written.
-		textNotAvailAd.SetActive(VideoAdsManager.instance.isReady());
+		textNotAvailAd.SetActive(!VideoAdsManager.instance.isReady());
 		// The key cost is always one unit of reward secretStoneKey, shown in the "Dungeon" context.
 		keyCost.InitUIData(new ObtainRewardTextItem.InitData() { type = eReward.secretStoneKey, value = 1, curMenu="Dungeon"});
 	}

@@ -11,6 +11,7 @@
 //   Harness.DataPath                    the data folder of the last Start (pass it again to keep PlayerPrefs and files)
 //   Harness.Run(frames) / Harness.RunUntil(done, what[, maxFrames])  frames; RunUntil fails the test at the limit
 //   Harness.Popup<T>() / Harness.PopupText()  the open popup on top if it is a T (else null); the texts it shows
+//   Harness.Refused(tap, english, korean)  a refused request's message, in English and after the switch in Korean
 //   Harness.Log                         what the game (and the server) wrote to the console since Start
 //   Harness.CommonPrefabs() / ItemRow / InDunFlagPrefab / NotifyMsgPrefab  prefabs several jobs open (see each)
 //   Harness.ItemScreen<T>(go, texts...) / ItemDetail(go) / Cost(parent, name) / Children(parent, type, names...)  children screens share
@@ -298,6 +299,29 @@ public static class Harness
             errors.AppendLine(e.ToString());
         string text = Log;
         Assert.Fail("not reached in " + maxFrames + " frames: " + what + "\n" + errors + text.Substring(Math.Max(0, text.Length - 3000)));
+    }
+
+    // A request the server refuses: tap() sends it and the message popup shows the English text; closed, the
+    // language switched to Korean, tap() again shows the Korean text. Closes the popups, switches back to English.
+    public static void Refused(Action tap, string english, string korean)
+    {
+        LanguageManager lang = Singleton<LanguageManager>.instance;
+        try
+        {
+            foreach (string expected in new[] { english, korean })
+            {
+                tap();
+                RunUntil(delegate { return Popup<MessagePopup>() != null && !string.IsNullOrEmpty(PopupText()); }, "refusal message");
+                Assert.Equal(expected, PopupText());
+                Popup<MessagePopup>().OnConfirm();
+                Run(2);
+                lang.CurrentLanguage = SystemLanguage.Korean;
+            }
+        }
+        finally
+        {
+            lang.CurrentLanguage = SystemLanguage.English;
+        }
     }
 
     public static T Popup<T>() where T : PopupWindow

@@ -141,6 +141,16 @@ public class InventoryTests
         Assert.Equal(1004500, G.Gold);
         Assert.False(G.isItemLocked(new rdItem() { Slot = 5 }));
         Harness.RunUntil(delegate { return SellMission("J9Lord") == 2; }, "second sale counted");
+
+        // the worn sword: refused, kept on both sides, nothing paid or counted
+        Select(menu, 1);
+        Harness.Refused(menu.OnClickSell, "This item is equipped.", "장착 중인 아이템입니다.");
+        Assert.Contains(1, ServerSlots("J9Lord"));
+        Assert.Contains(1, Slots(menu));
+        Assert.NotNull(G.ItemList.Find(r => r.Slot == 1));
+        Assert.Equal(1004500, Harness.Lord("J9Lord").Info.Gold);
+        Assert.Equal(1004500, G.Gold);
+        Assert.Equal(2, G.MissionList.Find(r => r.Type == eMission.ITEM_SELL).Condition);
         Assert.Empty(Engine.Errors);
     }
 
@@ -250,7 +260,21 @@ public class InventoryTests
             Assert.StartsWith("<color=#ffef11>", Harness.PopupText());
         }
         else
+        {
             Assert.Null(Harness.Popup<PopupWindow>());
+
+            // the blessings (slots 4 and 6) with 500 gold on the server: refused, nothing spent
+            foreach (int slot in new[] { 4, 6 })
+                Rows(menu).Find(r => (int)r.GetData() == slot).GetComponent<ToggleCustom>().isOn = true;
+            Harness.Run(3);
+            lord.Info.Gold = 500;
+            Harness.Refused(menu.OnClickCompose, "Not enough gold.", "골드가 부족합니다.");
+            Assert.Equal(500, lord.Info.Gold);
+            Assert.Equal(990, lord.Info.Stone);
+            Assert.Equal(left, ServerSlots(name));
+            Assert.Equal(left, G.ItemList.Select(r => r.Slot));
+            Assert.Equal(999000, G.Gold);
+        }
         Assert.Empty(Engine.Errors);
     }
 }

@@ -120,6 +120,26 @@ public class SmithTests
         Assert.True(smith.FindComponentInChild("ButtonActionReset").activeSelf);
         Assert.False(smith.FindComponentInChild("TextInfo").activeSelf);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<SlidingMsg>(), m => m.mMsg.text == "Option remelted!");
+
+        // another item, then back: shown as it is now, limited with its new option
+        Select(smith, G.ItemList.Find(r => r.Code == 1102).Slot);
+        Select(smith, epic.Slot);
+        rows = smith.GetComponentsInChildren<RemeltItem>();
+        Assert.Contains("Triple Strike", Shown(rows[1]));
+        Assert.All(rows, r => Assert.False(r.GetComponent<Toggle>().enabled));
+        Assert.True(smith.FindComponentInChild("ButtonActionReset").activeSelf);
+
+        // remelt again: refused as limited, nothing paid or changed
+        Harness.Refused(delegate
+        {
+            smith.OnClickRemelt("Ruby");
+            Harness.Run(2);
+            Choose<EnchantChooseItem>(Harness.Popup<EnchantPopup>(), 0);
+            Harness.Popup<EnchantPopup>().OnConfirm();
+        }, "This item has already been remelted.", "이미 재련한 아이템입니다.");
+        Assert.Equal(ruby, lord.Info.Ruby);
+        Assert.Equal(ruby, G.Ruby);
+        Assert.Equal(eOption.BackTriple, lord.Items.Find(r => r.Slot == epic.Slot).AddOpts[1].Kind);
         Assert.Empty(Engine.Errors);
     }
 
@@ -135,6 +155,19 @@ public class SmithTests
         InventoryMenuSmith smith = Smith();
         Select(smith, epic.Slot);
         Assert.True(smith.FindComponentInChild("ButtonActionReset").activeSelf);
+
+        // not limited on the server: the release is refused, no stone taken
+        epic.AddOpts[1].Remelt = false;
+        Harness.Refused(delegate
+        {
+            smith.OnClickReleaseRemeltLock();
+            Harness.Run(2);
+            Harness.Popup<RemeltReleasePopup>().OnClickConfirm();
+        }, "This item has no remelt limit.", "재련 제한이 없는 아이템입니다.");
+        Assert.Equal(1000, lord.Info.Stone);
+        Assert.Equal(1000, G.Stone);
+        epic.AddOpts[1].Remelt = true;
+
         smith.OnClickReleaseRemeltLock();
         Harness.Run(2);
         int stone = Formula.theFormula.NeedStoneToRemoveRemelt;
@@ -148,6 +181,12 @@ public class SmithTests
         Assert.DoesNotContain(Item(epic.Slot).AddOpts, o => o.Remelt);
         Assert.False(smith.FindComponentInChild("ButtonActionReset").activeSelf);
         Assert.True(smith.FindComponentInChild("TextInfo").activeSelf);
+        Assert.All(smith.GetComponentsInChildren<RemeltItem>(), r => Assert.True(r.GetComponent<Toggle>().enabled));
+
+        // another item, then back: no longer shown as limited
+        Select(smith, G.ItemList.Find(r => r.Code == 1102).Slot);
+        Select(smith, epic.Slot);
+        Assert.False(smith.FindComponentInChild("ButtonActionReset").activeSelf);
         Assert.All(smith.GetComponentsInChildren<RemeltItem>(), r => Assert.True(r.GetComponent<Toggle>().enabled));
         Assert.Empty(Engine.Errors);
     }
@@ -241,7 +280,7 @@ public class SmithTests
     [Fact]
     public void J37_RemeltMenuOlder()
     {
-        Harness.Login("j37-player", "J37Lord");
+        Harness.Login("j37-player", "J37Lord", delegate { Harness.MainScene(); });
         Prefabs();
         GameObject go = S.Inactive("ItemRemeltMenu");
         go.AddComponent<ToggleGroup>();
@@ -273,6 +312,16 @@ public class SmithTests
         Assert.Equal(opt.ToUIStringData().szKind + opt.ToUIStringData().szValue, Shown(rows[1]));
         Assert.All(rows, r => Assert.False(r.GetComponent<Toggle>().enabled));
         Assert.True(rows[1].GetComponent<Toggle>().isOn);
+        Assert.Equal(lord.Info.Ruby, G.Ruby);
+        Assert.Equal(lord.Info.Ruby.ToString(), ((ResourcePanel)UnityEngine.Object.FindObjectOfType(typeof(ResourcePanel))).resources[2].text);
+
+        // another item: nothing is sent until one of its rows is picked
+        rdItem epic = G.ItemList.Find(r => r.Code == 1104);
+        Select(menu, epic.Slot);
+        menu.OnClickRemelt();
+        Harness.Run(20);
+        Assert.DoesNotContain(lord.Items.Find(r => r.Slot == epic.Slot).AddOpts, o => o.Remelt);
+        Assert.Equal(G.Ruby, lord.Info.Ruby);
         Assert.Empty(Engine.Errors);
     }
 }

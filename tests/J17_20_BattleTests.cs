@@ -110,6 +110,7 @@ public class BattleTests
         Assert.False(battle.activeSelf);
         Assert.Equal("5/5", Text(battle, "TextMenuTitle"));
         Assert.Equal("Green Field", Text(battle, "TextAreaName"));
+        Assert.Contains(Text(battle, "TextMonName"), new[] { "<color=white>Lv.1  Wolf</color>", "<color=white>Lv.3  Boar</color>" });
         Assert.StartsWith("0/", Text(battle.transform.FindChild("EnemyChar").gameObject, "TextHP"));
         Assert.Contains("Gold +" + (lord.Info.Gold - 1000000), Texts("ObtainReward"));
         Assert.Equal(lord.Items.Count - 7, Result.GetComponentsInChildren<RewardItem>().Length);

@@ -135,6 +135,23 @@ public class DungeonTests
         int ruby0 = lord.Info.Ruby;
         Assert.Equal(free ? "1 3" : "1x 2x 3", Flags());
 
+        if (type == "RUBY")
+        {
+            // 5 rubies on the server: refused, nothing reset or paid
+            lord.Info.Ruby = 5;
+            Harness.Refused(delegate
+            {
+                dungeon.OnClickReset();
+                Harness.Run(2);
+                Harness.Popup<DungeonResetPopup>().OnClickReset(type);
+            }, "Not enough rubies.", "루비가 부족합니다.");
+            Assert.Equal(5, lord.Info.Ruby);
+            Assert.Equal(gold0, lord.Info.Gold);
+            Assert.Equal(new int[] { 2, 2, 1 }, new int[] { dun.CurPlace, dun.Killed, dun.Shortcut });
+            Assert.Equal("1x 2x 3", Flags());
+            lord.Info.Ruby = ruby0;
+        }
+
         dungeon.OnClickReset();
         Harness.Run(2);
         DungeonResetPopup popup = Harness.Popup<DungeonResetPopup>();
@@ -160,9 +177,22 @@ public class DungeonTests
         Assert.Equal("1x 2", Flags());
         Assert.Equal("3", Key);
 
+        // no key on the server: refused, the door stays shut
+        lord.Info.SCKey = 0;
+        Harness.Refused(delegate
+        {
+            dungeon.OnClickSecretDoor();
+            Harness.Run(2);
+            Harness.Popup<SecretDoorPopup>().OnClickRefresh("FREE");
+        }, "No secret key.", "비밀 열쇠가 없습니다.");
+        Assert.Equal(0, lord.InDuns.Find(r => r.Code == 1003).Shortcut);
+        Assert.Equal("1x 2", Flags());
+        lord.Info.SCKey = 3;
+
         dungeon.OnClickSecretDoor();
         Harness.Run(2);
         Assert.Equal("-1", Harness.PopupText());
+        Assert.True(Harness.Popup<SecretDoorPopup>().FindComponentInChild("TextNotAvailAd").activeSelf);   // no video ad ready
         Harness.Popup<SecretDoorPopup>().OnClickRefresh("FREE");
         Harness.RunUntil(delegate { return Flags() == "1x 2 3"; }, "boss flag");
         Assert.Null(Harness.Popup<SecretDoorPopup>());

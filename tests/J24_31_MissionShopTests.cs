@@ -108,6 +108,15 @@ public class MissionShopTests
         Assert.True(maze.FindComponentInChild("ButtonComplete").activeSelf);
         Assert.Equal(9, ((rdMission)Rows(menu).Last().GetData()).Code);
         Assert.True(G.MissionRefreshRemainTime.TotalHours > 23);
+
+        // under a second left of the server's day: the time left is rounded up, never 0 with the old list
+        lord.MissionReset = DateTime.Now.AddMilliseconds(900);
+        menu.gameObject.SetActive(false);
+        G.MissionBase = new rdMissionBase() { RemainSec = 0, RefreshCnt = 3 };
+        rdMissionBase asked = G.MissionBase;
+        menu.gameObject.SetActive(true);
+        Harness.RunUntil(() => G.MissionBase != asked, "fetched again");
+        Assert.NotEqual(0, G.MissionBase.RemainSec);
         Assert.Empty(Engine.Errors);
     }
 
@@ -162,6 +171,15 @@ public class MissionShopTests
         Assert.Equal(2, lord.RefreshCnt);
         Assert.Equal(9, Rows(menu).Count);
         Assert.StartsWith("Refreshes 2/3", Harness.Text(menu, "TextNotAvailAds"));
+
+        // no free refresh left on the server: refused, the list and rubies kept
+        lord.RefreshCnt = 0;
+        List<rdMission> missions = lord.Missions;
+        Harness.Refused(delegate { menu.OnClickRefresh("Free"); }, "No free refreshes left.", "무료 새로고침 횟수가 없습니다.");
+        Assert.Equal(0, lord.RefreshCnt);
+        Assert.Equal(490, lord.Info.Ruby);
+        Assert.Equal(2, G.MissionBase.RefreshCnt);
+        Assert.Same(missions, lord.Missions);
         Assert.Empty(Engine.Errors);
     }
 
@@ -238,6 +256,12 @@ public class MissionShopTests
         Assert.Contains(item.GetNameString(), Harness.PopupText());
         Harness.RunUntil(() => Harness.Slides().Length == 2, "purchase messages");
         Assert.Equal(new[] { "Gold Pack purchased!", "Purchase complete!" }, Harness.Slides());
+
+        // the box again with 5 points: refused, nothing paid or granted
+        Harness.Refused(ShopRow(menu, 4).OnClickPurchase, "Not enough points.", "포인트가 부족합니다.");
+        Assert.Equal(5, lord.Points);
+        Assert.Equal(items + 1, lord.Items.Count);
+        Assert.Equal(items + 1, G.ItemList.Count);
         Assert.Empty(Engine.Errors);
     }
 

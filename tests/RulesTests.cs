@@ -39,7 +39,7 @@ public class RulesTests
 	static fmReplay Fight(fmAbility ability, int monLv)
 	{
 		fmReplay replay;
-		new fmBattleProcess().Process(new fmBattleLord(ability), new fmDataMonster() { m_nLv = monLv }.ToBattleMon(), out replay);
+		new fmBattleProcess().Process(new fmBattleLord(ability), new fmDataMonster() { m_nLv = monLv, m_eRareLv = 1 }.ToBattleMon(), out replay);
 		return replay;
 	}
 
@@ -125,7 +125,7 @@ public class RulesTests
 				new List<rdItem>() { Item(true, new rdOption[0], Opt(eOption.HPREGEN, 5), Opt(eOption.SETThorn, 1), Opt(eOption.FullPowerS, stun)) });
 			fmReplay replay = Fight(ab, monLv);
 			Assert.Equal(ab.DP_HP, replay.MyStartHp);
-			Assert.Equal(new fmDataMonster() { m_nLv = monLv }.ToBattleMon().MaxHp, replay.OtherStartHp);
+			Assert.Equal(new fmDataMonster() { m_nLv = monLv, m_eRareLv = 1 }.ToBattleMon().MaxHp, replay.OtherStartHp);
 			AssertReplayAddsUp(replay);
 			Assert.Equal(expected, replay.Result);
 		},

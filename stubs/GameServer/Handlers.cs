@@ -146,14 +146,17 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Sells the unequipped items of the slots for 100 gold per level and grade step.
+        /// Sells the items of the slots for 100 gold per level and grade step; a worn one refuses
+        /// the whole request.
         /// </summary>
         FmPacket Sell(Lord l, PT_CG_Item_Sell_RQ rq)
         {
+            if (rq.m_slots.Exists(slot => l.Items.Exists(r => r.Slot == slot && r.Equip)))
+                return Fail(rq, eErrorCode.ITEM_EQUIPPED);
             foreach (int slot in rq.m_slots)
             {
                 rdItem it = Item(l, slot);
-                if (it == null || it.Equip)
+                if (it == null)
                     continue;
                 l.Items.Remove(it);
                 l.Info.Gold += 100 * it.Lv * ((int)it.Grade + 1);
@@ -172,8 +175,9 @@ namespace GameServer
             if (a == null || b == null || a == b || a.Equip || b.Equip)
                 return Fail(rq, Refused);
             Formula f = Formula.theFormula;
-            if (!Charge(l, f.NeedGoldToCombine, 0, f.NeedStoneToCombine))
-                return Fail(rq, Refused);
+            eErrorCode err = Charge(l, f.NeedGoldToCombine, 0, f.NeedStoneToCombine);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             l.Items.Remove(a);
             l.Items.Remove(b);
 
@@ -202,10 +206,13 @@ namespace GameServer
         {
             rdItem it = Item(l, rq.m_nSlot);
             rdOption opt = it == null ? null : it.AddOpts.Find(r => r.Index == rq.m_nOptIndex);
-            if (opt == null || opt.Grade >= eOptGrade.FIXED || it.AddOpts.Exists(r => r.Remelt))
+            if (opt == null || opt.Grade >= eOptGrade.FIXED)
                 return Fail(rq, Refused);
-            if (!Charge(l, 0, Formula.theFormula.RemeltRuby(it.Lv, it.Beyond), 0))
-                return Fail(rq, Refused);
+            if (it.AddOpts.Exists(r => r.Remelt))
+                return Fail(rq, eErrorCode.REMELT_LIMITED);
+            eErrorCode err = Charge(l, 0, Formula.theFormula.RemeltRuby(it.Lv, it.Beyond), 0);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             eOption kind = rq.m_selectOpt;
             while (kind == eOption.NONE || (rq.m_selectOpt == eOption.NONE && kind != opt.Kind && it.AddOpts.Exists(r => r.Kind == kind)))
                 kind = Pick(AddPool);
@@ -218,8 +225,13 @@ namespace GameServer
         FmPacket RemoveRemelt(Lord l, PT_CG_Item_RemoveRemelt_RQ rq)
         {
             rdItem it = Item(l, rq.m_nSlot);
-            if (it == null || !Charge(l, 0, 0, Formula.theFormula.NeedStoneToRemoveRemelt))
+            if (it == null)
                 return Fail(rq, Refused);
+            if (!it.AddOpts.Exists(r => r.Remelt))
+                return Fail(rq, eErrorCode.REMELT_NOT_LIMITED);
+            eErrorCode err = Charge(l, 0, 0, Formula.theFormula.NeedStoneToRemoveRemelt);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             foreach (rdOption opt in it.AddOpts)
                 opt.Remelt = false;
             return new PT_CG_Item_RemoveRemelt_RS() { m_rdItem = it, m_rdLordInfo = l.Info };
@@ -235,8 +247,9 @@ namespace GameServer
             rdInDun dun = l.InDuns.Find(r => r.Code == rq.m_nInDunCode);
             if (it == null || dun == null || dun.Forge != 0 || it.Beyond != eBeyond.NONE)
                 return Fail(rq, Refused);
-            if (!Charge(l, Formula.theFormula.NeedGoldUpToAncient, 0, Formula.theFormula.NeedStoneUpToAncient))
-                return Fail(rq, Refused);
+            eErrorCode err = Charge(l, Formula.theFormula.NeedGoldUpToAncient, 0, Formula.theFormula.NeedStoneUpToAncient);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             it.Beyond = eBeyond.ANCIENT;
             eOption kind = Pick(AncientPool);
             AddOpt(it, kind, Roll(it, kind));
@@ -256,8 +269,9 @@ namespace GameServer
             bool weapon = it != null && it.Parts == eParts.WEAPON;
             if (it == null || dun == null || dun.Forge != 0 || it.Beyond != eBeyond.ANCIENT || (!weapon && rq.m_selectOpt == eOption.NONE))
                 return Fail(rq, Refused);
-            if (!Charge(l, Formula.theFormula.NeedGoldToCreateMythic, 0, Formula.theFormula.NeedStoneToCreateMythic))
-                return Fail(rq, Refused);
+            eErrorCode err = Charge(l, Formula.theFormula.NeedGoldToCreateMythic, 0, Formula.theFormula.NeedStoneToCreateMythic);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             it.Beyond = eBeyond.MYTHIC;
             eOption kind = weapon ? eOption.ELEMENT : rq.m_selectOpt;
             rdOption opt = it.BaseOpt.Find(r => r.Kind == kind);
@@ -460,16 +474,16 @@ namespace GameServer
             rdInDun dun = l.InDuns.Find(r => r.Code == rq.m_nCode);
             if (dun == null)
                 return Fail(rq, Refused);
-            bool paid = false;
+            eErrorCode err = Refused;
             switch (rq.m_eType)
             {
-                case eRefresh.FREE: paid = dun.Killed == 0; break;
-                case eRefresh.GOLD: paid = Charge(l, Formula.theFormula.RefreshInDunGold(dun.Code), 0, 0); break;
+                case eRefresh.FREE: err = dun.Killed == 0 ? eErrorCode.SUCCESS : Refused; break;
+                case eRefresh.GOLD: err = Charge(l, Formula.theFormula.RefreshInDunGold(dun.Code), 0, 0); break;
                 case eRefresh.RUBY:
-                case eRefresh.BY_RUBY: paid = Charge(l, 0, Formula.theFormula.RefreshInDunRuby(dun.Code), 0); break;
+                case eRefresh.BY_RUBY: err = Charge(l, 0, Formula.theFormula.RefreshInDunRuby(dun.Code), 0); break;
             }
-            if (!paid)
-                return Fail(rq, Refused);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             dun.CurPlace = 0;
             dun.Killed = 0;
             dun.Forge = 0;
@@ -483,8 +497,10 @@ namespace GameServer
         FmPacket InDunShortcut(Lord l, PT_CG_InDun_OpenShortcut_RQ rq)
         {
             rdInDun dun = l.InDuns.Find(r => r.Code == rq.m_nInDunCode);
-            if (dun == null || dun.Shortcut != 0 || (rq.m_eType != eRefresh.AllVideo && l.Info.SCKey < 1))
+            if (dun == null || dun.Shortcut != 0)
                 return Fail(rq, Refused);
+            if (rq.m_eType != eRefresh.AllVideo && l.Info.SCKey < 1)
+                return Fail(rq, eErrorCode.KEY_NOT_ENOUGH);
             if (rq.m_eType != eRefresh.AllVideo)
                 l.Info.SCKey--;
             dun.Shortcut = 1;
@@ -532,8 +548,9 @@ namespace GameServer
             bool ruby = rq.m_eType == eRefresh.RUBY || rq.m_eType == eRefresh.BY_RUBY;
             if (!ruby && rq.m_eType != eRefresh.AllVideo)
                 return Fail(rq, Refused);
-            if (ruby && !Charge(l, 0, Formula.theFormula.RefreshDTombRuby, 0))
-                return Fail(rq, Refused);
+            eErrorCode err = ruby ? Charge(l, 0, Formula.theFormula.RefreshDTombRuby, 0) : eErrorCode.SUCCESS;
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             l.Info.DTombCnt = 3;
             return new PT_CG_DragonTomb_Refresh_RS() { m_rdLordInfo = l.Info };
         }
@@ -587,12 +604,14 @@ namespace GameServer
             if (rq.m_eType == eRefresh.FREE)
             {
                 if (l.RefreshCnt <= 0)
-                    return Fail(rq, Refused);
+                    return Fail(rq, eErrorCode.REFRESH_COUNT_NONE);
                 l.RefreshCnt--;
             }
-            else if (!Charge(l, 0, Formula.theFormula.RefreshMissionRuby, 0))
+            else
             {
-                return Fail(rq, Refused);
+                eErrorCode err = Charge(l, 0, Formula.theFormula.RefreshMissionRuby, 0);
+                if (err != eErrorCode.SUCCESS)
+                    return Fail(rq, err);
             }
             NewMissions(l);
             return new PT_CG_Mission_Refresh_RS() { m_list = l.Missions, m_rdLordInfo = l.Info, m_missionBase = MissionBase(l) };
@@ -616,8 +635,11 @@ namespace GameServer
         FmPacket BuyGood(Lord l, PT_CG_Shop_BuyGood_RQ rq)
         {
             fmDataShop row = Table.Find<fmDataShop>(rq.m_nCode);
-            if (row == null || !Pay(l, row.m_eFinance, (int)row.m_fNeed))
+            if (row == null)
                 return Fail(rq, Refused);
+            eErrorCode err = Pay(l, row.m_eFinance, (int)row.m_fNeed);
+            if (err != eErrorCode.SUCCESS)
+                return Fail(rq, err);
             PT_CG_Shop_BuyGood_RS rs = new PT_CG_Shop_BuyGood_RS() { m_stats = l.Stat, m_rdLordInfo = l.Info };
             rs.m_item = Grant(l, row);
             return rs;

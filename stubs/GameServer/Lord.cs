@@ -112,7 +112,7 @@ namespace GameServer
                 l.RefreshCnt = 3;
                 l.MissionReset = DateTime.Now.AddDays(1);
             }
-            return new rdMissionBase() { RemainSec = (int)(l.MissionReset - DateTime.Now).TotalSeconds, RefreshCnt = l.RefreshCnt };
+            return new rdMissionBase() { RemainSec = (int)Math.Ceiling((l.MissionReset - DateTime.Now).TotalSeconds), RefreshCnt = l.RefreshCnt };
         }
 
         void NewMissions(Lord l)
@@ -218,22 +218,27 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Takes the costs if all are there; false (and nothing taken) otherwise.
+        /// Takes the costs if all are there (SUCCESS); otherwise takes nothing and answers the
+        /// first one short.
         /// </summary>
-        static bool Charge(Lord l, long gold, int ruby, int stone)
+        static eErrorCode Charge(Lord l, long gold, int ruby, int stone)
         {
-            if (l.Info.Gold < gold || l.Info.Ruby < ruby || l.Info.Stone < stone)
-                return false;
+            if (l.Info.Gold < gold)
+                return eErrorCode.GOLD_NOT_ENOUGH;
+            if (l.Info.Ruby < ruby)
+                return eErrorCode.RUBY_NOT_ENOUGH;
+            if (l.Info.Stone < stone)
+                return eErrorCode.STONE_NOT_ENOUGH;
             l.Info.Gold -= gold;
             l.Info.Ruby -= ruby;
             l.Info.Stone -= stone;
-            return true;
+            return eErrorCode.SUCCESS;
         }
 
         /// <summary>
-        /// Pays a price in a currency (_E is the maze points); false if it cannot.
+        /// Pays a price in a currency (_E is the maze points); SUCCESS, or why it cannot.
         /// </summary>
-        static bool Pay(Lord l, eFinance finance, int amount)
+        static eErrorCode Pay(Lord l, eFinance finance, int amount)
         {
             switch (finance)
             {
@@ -241,11 +246,11 @@ namespace GameServer
                 case eFinance.ruby: return Charge(l, 0, amount, 0);
                 case eFinance._E:
                     if (l.Points < amount)
-                        return false;
+                        return eErrorCode.POINT_NOT_ENOUGH;
                     l.Points -= amount;
-                    return true;
+                    return eErrorCode.SUCCESS;
             }
-            return false;
+            return Refused;
         }
 
         static bool Credit(Lord l, eFinance finance, int amount)
@@ -301,8 +306,8 @@ namespace GameServer
                 fmDataMonster m = Table.Find<fmDataMonster>(d.MonCode);
                 int tableLv = Math.Max(1, m.m_nLv);
                 int lv = b.Kind == eBattleKind.Lair || (b.Kind == eBattleKind.Dungeon && m.Code > 20000) ? l.Info.Lv : tableLv;
-                rs.Exp += 20 * lv * (1 + m.m_eRareLv) * mult;
-                rs.Gold += 30 * lv * (1 + m.m_eRareLv) * mult;
+                rs.Exp += 20 * lv * m.m_eRareLv * mult;
+                rs.Gold += 30 * lv * m.m_eRareLv * mult;
                 rs.Stone += 1 + lv / 5;
                 if (rnd.Next(100) < find)
                 {

@@ -16,8 +16,8 @@ namespace GameServer
         public const string Host = "127.0.0.1";
 
         /// <summary>
-        /// Answer to a refused request when fmCommon's eErrorCode has no fitting member (not enough
-        /// gold, an unknown slot, a wrong clear code).
+        /// Answer to a refused request that no screen of the game sends, so fmCommon's eErrorCode has
+        /// no member for it (an unknown slot, a wrong clear code).
         /// </summary>
         public const eErrorCode Refused = (eErrorCode)(-1);
 

@@ -35,13 +35,13 @@ namespace fmCommon.Battle
 
 	/// <summary>
 	/// A monster of a level: 40 + 20 HP, 3..5 + 2 attack and 1 defence per level, a quarter more
-	/// per rare level (0..3).
+	/// per rare level above the first (1..3).
 	/// </summary>
 	public class fmBattleMonster : fmBattleUnit
 	{
 		public fmBattleMonster(int level, int rareLv)
 		{
-			int rate = 100 + 25 * rareLv;
+			int rate = 100 + 25 * (rareLv - 1);
 			MaxHp = (40 + 20 * level) * rate / 100;
 			MinAtk = (3 + 2 * level) * rate / 100;
 			MaxAtk = (5 + 2 * level) * rate / 100;
