@@ -96,24 +96,28 @@ public class BattleCharacter : GameBehaviour
 	
 	public void Recover(float recover)
 	{
-		float hpBarCurrenValue = realCurHP/maxHP;
+		// The bar and text never go below zero, even while realCurHP is still negative after a hit
+		// larger than the HP left.
+		float hpBarCurrenValue = Mathf.Max(0.0f, realCurHP)/maxHP;
 		float limitRecover = Mathf.Min((realCurHP + recover), maxHP);
-		float hpBarTargetValue = Mathf.Min(1.0f, limitRecover/maxHP);
+		float hpBarTargetValue = Mathf.Max(0.0f, limitRecover)/maxHP;
 
-		float hpCurrenValue = realCurHP;
-		float hpTargetValue = limitRecover;
+		float hpCurrenValue = Mathf.Max(0.0f, realCurHP);
+		float hpTargetValue = Mathf.Max(0.0f, limitRecover);
 		
 		realCurHP = limitRecover;
 		
 		iTween.StopByName(gameObject, "valueto1");
 		
-		// These tweens carry no name, so StopByName in a later Damaged call leaves them running.
-		iTween.ValueTo(gameObject, iTween.Hash("from", hpBarCurrenValue, 
+		// Named like Damaged's tweens, so a hit arriving mid-recovery stops them.
+		iTween.ValueTo(gameObject, iTween.Hash("name", "valueto1",
+		                                       "from", hpBarCurrenValue, 
 		                                       "to", hpBarTargetValue, 
 		                                       "time", 0.3f, 
 		                                       "onupdate", "updateHPBar"));
 		
-		iTween.ValueTo(gameObject, iTween.Hash("from", hpCurrenValue, 
+		iTween.ValueTo(gameObject, iTween.Hash("name", "valueto1",
+		                                       "from", hpCurrenValue, 
 		                                       "to", hpTargetValue, 
 		                                       "time", 0.3f,
 		                                       "onupdate", "updateHPValue"));

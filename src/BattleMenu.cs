@@ -330,11 +330,13 @@ public class BattleMenu : AnimationMenuBase
     IEnumerator RequestPVPData()
     {
         replay = null;
+        bool answered = false;
 
         using (PT_CG_Maze_Pvp_RQ rq = new PT_CG_Maze_Pvp_RQ())
         {
             NetworkBehaviour.instance.Send(rq, packet =>
             {
+                answered = true;
                 using (PT_CG_Maze_Pvp_RS recvPacket = packet.Parse<PT_CG_Maze_Pvp_RS>())
                 {
                     if (recvPacket != null)
@@ -353,10 +355,17 @@ public class BattleMenu : AnimationMenuBase
 
         yield return new WaitForSeconds(2f);
 
-        // Polls every frame with no timeout; if the response never sets replay, this coroutine
-        // waits forever.
-        while (replay == null)
+        // Polls every frame until the response arrives or the game connection is lost. Without a
+        // replay (a refused response, a lost connection) the fight ends as a loss on the result
+        // screen, after the error message.
+        while (replay == null && !answered && NetworkBehaviour.instance.isConnectedGame)
             yield return null;
+
+        if (replay == null)
+        {
+            Global.instance.ChangeMenu("BattleResultMenu", new BattleResultMenu.InitData() { kind = data.kind, areaCode = data.areaCode, place = data.place });
+            yield break;
+        }
 
         imgPVP.SetActive(false);
         imgEnemy.sprite = SpriteManager.instance.GetUISprite("deco_hero");

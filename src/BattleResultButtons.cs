@@ -56,6 +56,12 @@ public class BattleResultButtons : GameBehaviour
     void ActiveForDungeon()
     {
         retryBtn.SetActive(false);
+
+        // The forward buttons go to the places this one opens (0 where there is none).
+        var places = new List<fmDataInDun>(Singleton<DataTable>.instance.Table.Find<fmDataInDun>(eFmDataType.InDungeon).Values);
+        fmDataInDun row = places.Find(r => r.m_nInDunCode == data.areaCode && r.m_nPlace == data.place);
+        nextplace1 = row.m_nArrNextPlace[0];
+        nextplace2 = row.m_nArrNextPlace[1];
     }
     void ActiveForMaze()
     {
@@ -74,7 +80,7 @@ public class BattleResultButtons : GameBehaviour
         SearchRequest.instance.Request(data.kind, data.place, data.areaCode);
     }
     /// <summary>
-    /// nextplace1 and nextplace2 are never assigned here, so they stay 0 unless set elsewhere.
+    /// nextplace1 and nextplace2 are set for a dungeon battle only, so they stay 0 for the others.
     /// </summary>
     public void OnClickForward1()
     {

@@ -76,7 +76,9 @@ public class DataTable : Singleton<DataTable>
 			}
 			Version = newver;
 			
-			if(isLoad) Load();
+			// Parsed again from the new file; Load would keep the table loaded and copy the bundled
+			// data over it.
+			if(isLoad) table = new fmDataTableLoader().Load(savedPath);
 		}
 	}
 	

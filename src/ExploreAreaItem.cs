@@ -41,7 +41,7 @@ public class ExploreAreaItem : GameBehaviour {
 
     public void OnToggleCurrent(bool check) {
         if (check) {
-            SendMessageUpwards("onSelectArea", MapIdx);
+            SendMessageUpwards("OnSelectArea", MapIdx);
         }
     }
 }

@@ -36,10 +36,9 @@ public class ExploreAreaListItem : GameBehaviour, IScrollListItem {
         isOpen = Singleton<Global>.instance.isMapOpened(regionInfo.Code);
         
         if (isOpen) {
-            round = 1;
-            // TryGetValue writes 0 on a miss, so the default of 1 set above does not survive a
-            // missing entry.
-            Singleton<Global>.instance.RegionBattleRound.TryGetValue(regionInfo.Code, out round);
+            // TryGetValue writes 0 on a miss, so round 1 is set after it for a missing entry.
+            if (!Singleton<Global>.instance.RegionBattleRound.TryGetValue(regionInfo.Code, out round))
+                round = 1;
         }
         SetDirty(true);
     }

@@ -415,8 +415,7 @@ public class Global : Singleton<Global>
 
 //==================================================================
 	public int RandomRange(int min, int max) {
-		int val = ((Int32)Time.realtimeSinceStartup%max);
-		return Math.Max (val, min);
+		return UnityEngine.Random.Range(min, max);
 	}
 
 	public void ChangeMenu(String name, object parameter = null, bool clearHistory = false) {

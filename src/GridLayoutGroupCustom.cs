@@ -20,7 +20,7 @@ public class GridLayoutGroupCustom : GridLayoutGroup
 
         if (SizeFitHeight)
         {
-            size.y = r.rect.height / constraintCount;
+            size.y = (r.rect.height - spacing.y * (constraintCount - 1)) / constraintCount;
             cellSize = size;
         }
     }

@@ -55,6 +55,11 @@ public class HomeMenu : AnimationMenuBase {
 
         var equipList = Singleton<Global>.instance.ItemList.FindAll(r => r.Equip);
 
+        // Every slot is emptied first, so a part with nothing equipped no longer shows its old item.
+        foreach (var slot in dicEquipSlot.Values) {
+            slot.InitUIData(new rdItem());
+        }
+
         foreach (var item in equipList) {
             var part = (int)item.GetTable<fmDataItem>().m_eParts;
 

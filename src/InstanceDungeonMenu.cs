@@ -214,8 +214,8 @@ public class InstanceDungeonMenu : GameBehaviour
 		start.y = 279;
 
 		float yDist = start.y - (float)destPos.y;
-		// Fall time grows with distance but is capped at 0.2 s, then shifted by -0.05 to 0.05 s;
-		// e.g. destination y 79 gives 200/1000 = 0.2 s, so 0.15 to 0.25 s.
+		// Fall time grows with distance but is capped at 0.2 s, then shifted by -0.05 to 0.04 s;
+		// e.g. destination y 79 gives 200/1000 = 0.2 s, so 0.15 to 0.24 s.
 		float rate = Mathf.Min (yDist / 1000.0f, 0.2f);
 		float randRange = Singleton<Global>.instance.RandomRange (-5, 5);
 		randRange /= 100.0f;

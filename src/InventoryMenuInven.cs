@@ -160,9 +160,8 @@ public class InventoryMenuInven : InventoryMenuBase
 				{
 					if(rs != null)
 					{
-						// Reads selItems[0] when the reply arrives, so the selection must not
-						// change while the request is pending.
-						var oldItem = GetCurEquipItem(selItems[0].Parts);
+						// The part of the item sent, even if the selection changed meanwhile.
+						var oldItem = GetCurEquipItem(item.Parts);
 
 						// The old item is unequipped before the new one is marked, which keeps one
 						// equipped item per part.

@@ -189,7 +189,7 @@ public class InventoryMenuSmith : InventoryMenuBase {
 		if (selItems.Count == 0)
 			return;
 
-		// Zero means no option row has been picked since the last unlocked item was selected.
+		// Zero means no option row has been picked since the last item was selected.
 		if (remeltIndex <= 0)
 			return;
 
@@ -273,9 +273,10 @@ public class InventoryMenuSmith : InventoryMenuBase {
 		item = Singleton<Global>.instance.ItemList.Find(r => r.Slot == item.Slot);
 		selItems.Clear();
 		selItems.Add(item);
+		// Cleared for every item, so a row picked on the last item is not used for this one.
+		remeltIndex = 0;
 		
-		// One option already marked as re-rolled is enough to lock the whole item. remeltIndex is
-		// kept in this case, but it is cleared for unlocked items.
+		// One option already marked as re-rolled is enough to lock the whole item.
 		if (item.AddOpts.Exists(r=>r.Remelt == true) )
 		{
 			isLimitedRemelt = true;
@@ -285,7 +286,6 @@ public class InventoryMenuSmith : InventoryMenuBase {
 
 		isLimitedRemelt = false;
 		UpdateSelItemDesc(item);
-		remeltIndex = 0;	
 	}
 	
 	/// <summary>

@@ -43,6 +43,7 @@ public class ItemPreviewScript : PopupWindow
 
         szItemName.text = item.GetNameString();
 
+        imgElement.enabled = false;
         if (item.Parts == fmCommon.eParts.WEAPON)
         {
             imgElement.enabled = true;

@@ -45,7 +45,8 @@ public class LanguageData
 
         foreach (var pair in Datas)
         {
-            result += string.Format("{0},{1}\n", pair.Key, pair.Value);
+            // A line break in a text is written as \n, which Get turns back into a line break.
+            result += string.Format("{0},{1}\n", pair.Key, pair.Value.Replace("\n", "\\n"));
         }
 
         return result;
@@ -58,10 +59,12 @@ public class LanguageData
         string[] lines = csv.Split('\n');
         foreach (var line in lines)
         {
-            string[] items = line.Split(',');
+            // Split at the first comma only, so a text may hold commas; JsonConvert.ToString quotes
+            // and escapes each string.
+            string[] items = line.Split(new char[] { ',' }, 2);
             if (items.Length == 2)
             {
-                json += string.Format("\"{0}\":\"{1}\",", items[0].Trim(), items[1].Trim());
+                json += string.Format("{0}:{1},", JsonConvert.ToString(items[0].Trim()), JsonConvert.ToString(items[1].Trim()));
             }
         }
 

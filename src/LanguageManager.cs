@@ -46,7 +46,9 @@ public class LanguageManager : Singleton<LanguageManager>
         catch (Exception e)
         {
             Logger.Log(e.Message);
-            Load(defaultLanguage);
+            // The default language is not retried when it is the one that failed.
+            if (lang != defaultLanguage)
+                Load(defaultLanguage);
         }
     }
 

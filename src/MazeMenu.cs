@@ -26,8 +26,8 @@ public class MazeMenu : AnimationMenuBase {
 
 		var maze = Singleton<DataTable>.instance.Table.Find<fmDataMaze>(eFmDataType.MAZE);
 		var mazeSort = new List<KeyValuePair<int, fmDataMaze>>(maze);
-		// Keeps only floors whose key is below LastMazeFloor, the floors already reached.
-		mazeSort = mazeSort.FindAll(r => r.Key < Singleton<Global>.instance.LastMazeFloor);
+		// Keeps only floors up to LastMazeFloor: the floors cleared and the next one to clear.
+		mazeSort = mazeSort.FindAll(r => r.Key <= Singleton<Global>.instance.LastMazeFloor);
 		// Sorts by Code descending, so the highest floor comes first.
 		mazeSort.Sort((KeyValuePair<int, fmDataMaze> f, KeyValuePair<int, fmDataMaze>  n) => {
 			return n.Value.Code.CompareTo(f.Value.Code);

@@ -88,6 +88,10 @@ public class MazeRankMenu : AnimationMenuBase {
 		      	textSelUser.text = string.Format("{0} Lv.{1}", name, res.Lv);
 
 		        userEquipList = new List<rdItem>(res.Items);
+		        // Blanked first, so a part this player has no item in does not keep the last one's.
+		        foreach(var slot in dicEquipSlot.Values) {
+		        	slot.InitUIData(new rdItem());
+		        }
 		        foreach(var item in userEquipList) {
 		        	// Each item's part must match a slotIdx present in the panel, or the
 		        	// dictionary lookup throws.

@@ -55,7 +55,9 @@ public class MissionChecker : Immortal<MissionChecker>
 
     private List<MCData> GetMissionList(eMission type)
     {
-        return checkable.FindAll(r => r.key == type && !r.value.Complete);
+        // Missions already at their target are left out, so one call counting several steps stops
+        // at the goal.
+        return checkable.FindAll(r => r.key == type && !r.value.Complete && r.value.Condition < r.value.GetTable().m_nCondition);
     }
 
     private List<MCData> GetModifiedList()

@@ -48,11 +48,13 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
     private Client m_clientChat = new Client();
     private OnPacketDispacher m_dispatcher = new OnPacketDispacher();
 
+    // Each stream buffer holds the largest packet (10 KB) less one byte, still waiting for its
+    // end, plus one whole receive chunk (Client's 8 KB).
     private int m_readByte;
-    private byte[] readBuffer = new byte[1024 * 10];
+    private byte[] readBuffer = new byte[1024 * 18];
 
     private int m_chatReadByte;
-    private byte[] chatBuffer = new byte[1024 * 10];
+    private byte[] chatBuffer = new byte[1024 * 18];
 
     private readonly int PacketProcessingCount = 5;
     private Queue receiveQueue = new Queue();
@@ -204,6 +206,9 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
 
         this.chatServerInfo.ip = ip;
         this.chatServerInfo.port = port;
+        // Chat has no disconnect or error handler to clear its handlers, so they are cleared here
+        // before being added again.
+        m_clientChat.Reset();
         m_clientChat.m_handlerConnected += OnConnected;
         m_clientChat.m_handlerReceived += OnReceivedChat; 
         tryConnectChat = m_clientChat.Connect;
@@ -245,6 +250,9 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
         m_clientChat.Reset();
         m_dispatcher.Reset();
         InitProcolChecker();
+        // Partly received packets are dropped, so a new connection's stream starts clean.
+        m_readByte = 0;
+        m_chatReadByte = 0;
         Logger.Log("<color=red>" + endpoint + " has disconnected!!</color>");
     }
 
@@ -255,6 +263,8 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
         m_clientChat.Reset();
         m_dispatcher.Reset();
         InitProcolChecker();
+        m_readByte = 0;
+        m_chatReadByte = 0;
         Logger.Log("<color=red>Network Error</color>" + message + "\n" + ex.Message);
         Immortal<PacketResponseHandler>.instance.OnError(eErrorCode.SOCIAL_CONNECT_ERR, null);
     }
@@ -288,6 +298,12 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
     public void Send(FmPacket fp, OnPacket onPacket, string targetServer = null)
     {
         ProtocolChecker checker = ProtocolChecker.SendCheker[fp.GetPacketType()];
+        bool canSend = checker.canSend;
+
+        // Closed before sending, even for duplicable types and for sends that are skipped, so a
+        // send error that reopens every gate leaves this one open too; the gate reopens when a
+        // response arrives.
+        checker.canSend = false;
 
         // Response callback also closes the indicator and reopens this type's gate; without a
         // response the type stays blocked until the gates are reset.
@@ -309,7 +325,7 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
                 SendAuth(fp, onPacket);
             }
         }
-        else if (checker.canSend)
+        else if (canSend)
         {
             if (checker.showIndicator)
             {
@@ -325,10 +341,6 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
                 SendAuth(fp, onPacket);
             }
         }
-
-        // Set even for duplicable types and for sends that were skipped; the gate reopens only
-        // when a response arrives.
-        checker.canSend = false;
     }
 
     public void SendBuf(byte[] buf, int size)
@@ -345,8 +357,8 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
 
     void OnReceived(byte[] buffer, int offset, int length)
     {
-        // Reject chunks that would overflow the 10 KB stream buffer; buffered bytes are discarded
-        // first so the next chunk starts clean.
+        // Reject chunks that would overflow the stream buffer; buffered bytes are discarded first
+        // so the next chunk starts clean.
         if (length < 0 || length > readBuffer.Length - m_readByte)
         {
             m_readByte = 0;

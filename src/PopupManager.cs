@@ -103,7 +103,7 @@ public class PopupManager : Immortal<PopupManager>
 
 			wnds.Clear ();
 
-			NonBlockRaycastToAllCanvasGroups ();
+			BlockRaycastSequencial ();
 		}
 	}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Linq;
 using ExtensionMethods;
 
 /// <summary>
@@ -40,9 +41,9 @@ public class SettingPopup : PopupWindow {
 		if(check){
 			// Turning one toggle on can reach here before the group reports it active; with none
 			// active nothing changes.
-			if(group.ActiveToggles().Count == 0) return;
+			if(group.ActiveToggles().Count() == 0) return;
 
-			var activeToggle = group.ActiveToggles()[0];
+			var activeToggle = group.ActiveToggles().First();
 			// "ToggleKorean" becomes "Korean"; Enum.Parse throws for a name that is not a
 			// SystemLanguage.
 			var img = activeToggle.name.Replace("Toggle", string.Empty).Trim();

@@ -32,7 +32,8 @@ public class SlidingMsgController : Immortal<SlidingMsgController>
 				string msg = msgQueue.Dequeue() as string;
 				GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Common/SlidingMsg")) as GameObject;
 
-				obj.transform.SetParent(transform);
+				// Keeps the local position OnEnable gave it, so the message starts at the bottom slot.
+				obj.transform.SetParent(transform, false);
                 obj.transform.localScale = Vector3.one;
 
 				obj.GetComponent<SlidingMsg>().SetMessage( msg );

@@ -93,6 +93,12 @@ public class TitleMenu : GameBehaviour {
     {
     }
 
+    // The sign-in event is static, so a destroyed title stops listening to it.
+    void OnDestroy()
+    {
+        GPGManager.authenticationSucceededEvent -= onGoogleLoginSuccessful;
+    }
+
     IEnumerator StartProcess()
     {
         processMsg = "Server Connecting...";

@@ -155,8 +155,8 @@ public class UnlimitedNumber
 		
 		/// <summary>
 		/// Cuts 18-digit chunks from the right end. A 20-digit string yields values[0] = its last
-		/// 18 digits and values[1] = its first 2. An empty string yields no limbs, and long.Parse
-		/// throws on non-digit characters.
+		/// 18 digits and values[1] = its first 2, unless those are zeros. An empty string yields no
+		/// limbs, and long.Parse throws on non-digit characters.
 		/// </summary>
 		void doSeperate(string num)
 		{
@@ -168,6 +168,9 @@ public class UnlimitedNumber
 				num = num.Remove(num.Length - seperateNum, seperateNum);
 				seperateNum = Mathf.Min(num.Length, max_len);
 			}
+			// Zero limbs in front are dropped, so the limb count follows the magnitude.
+			while(values.Count > 1 && values[values.Count - 1] == 0)
+				values.RemoveAt(values.Count - 1);
 		}
 		
 		public string GetValue()
@@ -254,6 +257,9 @@ public class UnlimitedNumber
 					resultNumber.values[i] += over_value;
 				}
 			}
+			// A borrow can empty the top limb; it is dropped so no leading zero is written.
+			while(resultNumber.values.Count > 1 && resultNumber.values[resultNumber.values.Count - 1] == 0)
+				resultNumber.values.RemoveAt(resultNumber.values.Count - 1);
 			return resultNumber;
 		}
 		
@@ -281,8 +287,8 @@ public class UnlimitedNumber
 
 		public static bool operator > (UnlimitNumberContainer c1, UnlimitNumberContainer c2)
 		{
-			// Limb count is compared first, which matches magnitude only while the top limb is
-			// nonzero.
+			// Limb count is compared first, which matches magnitude since no limb list keeps a zero
+			// top limb.
 			if(c1.values.Count > c2.values.Count) 				return true;
 			else if(c1.values.Count < c2.values.Count) 			return false;
 			int max = c1.values.Count;

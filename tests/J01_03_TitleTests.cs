@@ -1,5 +1,7 @@
 // J1-J3: the title scene, from start-up to MainScene.
+using System.IO;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -22,10 +24,26 @@ public class J01_03_TitleTests
             Assert.Equal(SystemLanguage.English, Singleton<LanguageManager>.instance.CurrentLanguage);
             Assert.Equal("That name is already taken.", Singleton<LanguageManager>.instance.Get("eErrorCode.Lord_AlreadyExistName"));
             Assert.Equal(G.DpAppVersion, title.textVer.text);
+            Harness.Run(1);
+            Assert.True(title.objCanvas.blocksRaycasts);   // the popups cleared: input given back
 
             // the auth server's notice, after sign-in and connect
             Harness.RunUntil(delegate { return Harness.Popup<MessagePopup>() != null; }, "notice popup");
             Assert.True(Singleton<DataTable>.instance.isLoad);
+            // a new table version replaces the loaded table
+            DataTable tables = Singleton<DataTable>.instance;
+            string bundled = Path.Combine(System.AppContext.BaseDirectory, "Resources/Binary/fmData");
+            try
+            {
+                tables.UpdateTableVersion(2, Encoding.UTF8.GetBytes(File.ReadAllText(bundled).Replace("\"m_nEnterLv\":1,", "\"m_nEnterLv\":2,")));
+                Assert.Equal(2, tables.Version);
+                Assert.Equal(2, tables.Table.Find<fmDataExplore>(11).m_nEnterLv);
+            }
+            finally
+            {
+                tables.UpdateTableVersion(1, File.ReadAllBytes(bundled));
+            }
+            Assert.Equal(1, tables.Table.Find<fmDataExplore>(11).m_nEnterLv);
             Assert.NotNull(Object.FindObjectOfType(typeof(AdsMobManager)));
             Assert.Equal("ruby_100 ", Immortal<IAPWrapper>.instance.GetName("ruby_100"));
             Assert.Equal("j1-player", G.GoogleID);

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using fmCommon;
 using fmCommon.Battle;
+using ExtensionMethods;
 using T = TitleScene;
 
 public class HomeTests
@@ -106,6 +107,22 @@ public class HomeTests
         Assert.Equal("5", Harness.Text(points, "Text"));
         Assert.Equal("2", Harness.Text(missions, "Text"));
         Assert.True(missions.GetComponent<Image>().enabled);
+
+        // the sword taken off: its slot shows the silhouette once the home menu shows again
+        rdItem sword = G.ItemList.Find(r => r.Equip && r.Parts == eParts.WEAPON);
+        sword.SetEquip(false);
+        Assert.False(sword.Equip);
+        Harness.Home.gameObject.SetActive(false);
+        Harness.Home.gameObject.SetActive(true);
+        Harness.Run(2);
+        Assert.Equal(Color.black, slots[0].FindComponentInChild<Image>("ItemThumb").color);
+
+        // the short form after a subtraction that empties the top limb, or from a number written
+        // with a zero limb in front
+        UnlimitedNumber less = new UnlimitedNumber("1000000000000000000") - new UnlimitedNumber("1");
+        Assert.Equal("999999999999999999", less.strNumber);
+        Assert.Equal("999.99bb", less.ToString());
+        Assert.Equal("0", (new UnlimitedNumber("0000000000000000000005") - new UnlimitedNumber("7")).strNumber);
         Assert.Empty(Engine.Errors);
     }
 
@@ -241,6 +258,26 @@ public class HomeTests
         Assert.Equal(SystemLanguage.Korean, Lang.CurrentLanguage);
         Assert.Equal("공격력", Harness.Text(popup, "TextTitle"));
         Assert.Empty(Engine.Errors);
+
+        // the default language's file unreadable: no endless retry, the loaded texts stay
+        string english = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources/Language/English");
+        System.IO.File.Move(english, english + ".off");
+        try
+        {
+            Lang.CurrentLanguage = SystemLanguage.English;
+        }
+        finally
+        {
+            System.IO.File.Move(english + ".off", english);
+        }
+        Assert.Equal(SystemLanguage.Korean, Lang.CurrentLanguage);
+        Assert.Equal("공격력", Lang.Get("token96"));
+
+        // texts read from CSV keep their commas, quotes and backslashes
+        LanguageData csv = new LanguageData();
+        csv.LoadDataFromCSV("token1,Hello, \"Hero\"\ntoken2,C:\\data\n");
+        Assert.Equal("Hello, \"Hero\"", csv.FindValue("token1"));
+        Assert.Equal("C:\\data", csv.FindValue("token2"));
 
         // kept: a restart with the same data reads it back; fresh data starts in English
         Harness.Start("j33-player", Harness.DataPath);

@@ -95,6 +95,14 @@ public class BattleTests
         GameObject area = T.Child(map, "AreaMap1");
         T.Child(area, "ImagePanel");
         area.AddComponent<AreaMapScript>().mapnum = 1;
+        // an area toggle of the explore map, for area 11
+        explore.gameObject.AddComponent<ToggleGroup>();
+        GameObject areaRow = T.Child(T.Child(explore.gameObject, "Areas"), "Area11", typeof(Toggle));
+        Harness.Children(areaRow, typeof(Image), "Image", "Background");
+        T.Child(areaRow, "Text", typeof(Text));
+        ExploreAreaItem areaItem = areaRow.AddComponent<ExploreAreaItem>();
+        areaItem.MapIdx = 11;
+        areaRow.GetComponent<Toggle>().onValueChanged.AddListener(areaItem.OnToggleCurrent);
         G.ChangeMenu("ExploreChooseAreaMenu");
         Harness.Run(2);
         Assert.Equal("Green Field", Text(explore.gameObject, "TextLevel"));
@@ -124,6 +132,26 @@ public class BattleTests
         Return();
         Assert.True(explore.gameObject.activeSelf);
         Assert.False(Result.activeSelf);
+
+        // a hit while a recovery still runs: the HP ends where the hit leaves it
+        GameObject c = T.Inactive("EnemyChar");
+        Harness.Children(c, typeof(Image), "ImageChar", "HPBar");
+        T.Child(c, "TextHP", typeof(Text));
+        BattleCharacter enemy = c.AddComponent<BattleCharacter>();
+        c.SetActive(true);
+        enemy.InitUIData(100f);
+        enemy.Damaged(50);
+        Harness.Run(10);
+        enemy.Recover(10);
+        Harness.Run(1);
+        enemy.Damaged(60);
+        Harness.Run(15);
+        Assert.Equal("0/100", Text(c, "TextHP"));
+
+        // the area toggle searches its area
+        areaRow.GetComponent<Toggle>().isOn = true;
+        Harness.RunUntil(delegate { return lord.Search != null; }, "area 11 search");
+        Assert.Equal(11, lord.Search.Area);
         Assert.Empty(Engine.Errors);
     }
 
@@ -139,19 +167,19 @@ public class BattleTests
             MazeMenu menu = Maze();
             Harness.Run(2);
             MazeListItem[] rows = menu.GetComponentsInChildren<MazeListItem>();
-            Assert.Equal(8, rows.Length);
-            Assert.Equal("8 F", Text(rows[0].gameObject, "TextFloor"));
+            Assert.Equal(9, rows.Length);   // the floors cleared and floor 9, the next to clear
+            Assert.Equal("9 F", Text(rows[0].gameObject, "TextFloor"));
 
             rows[0].OnClickEnter();
             GameObject battle = Menu("BattleMenu");
             Harness.RunUntil(delegate { return battle.activeSelf && battle.transform.FindChild("ImagePVP").gameObject.activeSelf; }, "PVP banner", 6000);
             Harness.RunUntil(delegate { return Text(battle, "TextMonName").Contains("J18Rival"); }, "opponent name");
             WaitResult();
-            Assert.Equal("Maze 8F", Text(battle, "TextAreaName"));
+            Assert.Equal("Maze 9F", Text(battle, "TextAreaName"));
             Assert.Equal("3/3", Text(battle, "TextMenuTitle"));
             // the server's replay was played: the rival lord's HP, down to 0
             Assert.Equal("0/" + new fmCommon.Battle.fmAbility(other.Info.Lv, other.Stat, other.Items).DP_HP, Text(battle.transform.FindChild("EnemyChar").gameObject, "TextHP"));
-                Assert.Equal(10, lord.Info.Floor);
+            Assert.Equal(10, lord.Info.Floor);
             Assert.Equal(10, G.LastMazeFloor);
             Assert.Equal(10, lord.Points);
 
@@ -165,7 +193,19 @@ public class BattleTests
 
             Return();
             Assert.True(menu.gameObject.activeSelf);
-            Assert.Equal("9 F", Text(menu.GetComponentsInChildren<MazeListItem>()[0].gameObject, "TextFloor"));
+            Assert.Equal("10 F", Text(menu.GetComponentsInChildren<MazeListItem>()[0].gameObject, "TextFloor"));
+
+            // the PVP fight refused: its message, then the battle ends on the result screen
+            menu.GetComponentsInChildren<MazeListItem>()[0].OnClickEnter();
+            Harness.RunUntil(delegate { return lord.Search != null && lord.Search.Place == 10; }, "floor 10 search");
+            lord.Search.Rival = null;
+            Harness.RunUntil(delegate { return Harness.Popup<MessagePopup>() != null; }, "refusal message", 6000);
+            Harness.Popup<MessagePopup>().OnConfirm();
+            Harness.RunUntil(delegate { return Result.activeSelf && Text(Result, "TextBattleResult") == "Defeat"; }, "result screen");
+            Assert.False(battle.activeSelf);
+            Assert.Equal(10, lord.Info.Floor);
+            Return();
+            Assert.True(menu.gameObject.activeSelf);
             Assert.Empty(Engine.Errors);
         }
     }
@@ -229,11 +269,15 @@ public class BattleTests
             Assert.Equal("40 F", Text(theirs.gameObject, "TextFloor"));
             Assert.True(Array.IndexOf(rows, theirs) < Array.IndexOf(rows, mine));
 
-            theirs.OnClickUser();
-            Harness.RunUntil(delegate { return Text(rank.gameObject, "TextSelUser") != ""; }, "lord info");
-            Harness.Run(2);
-            Assert.Equal("J19Other Lv.7", Text(rank.gameObject, "TextSelUser"));
+            // own gear first, then another lord's with nothing in the second part
             EquipSlot[] slots = rank.GetComponentsInChildren<EquipSlot>();
+            mine.OnClickUser();
+            Harness.RunUntil(delegate { return Text(rank.gameObject, "TextSelUser") == "J19Lord Lv.2"; }, "own info");
+            Harness.Run(2);
+            Assert.Equal(Color.white, slots[1].transform.FindChild("ItemThumb").GetComponent<Image>().color);
+            theirs.OnClickUser();
+            Harness.RunUntil(delegate { return Text(rank.gameObject, "TextSelUser") == "J19Other Lv.7"; }, "lord info");
+            Harness.Run(2);
             Assert.Equal(Color.white, slots[0].transform.FindChild("ItemThumb").GetComponent<Image>().color);
             Assert.True(slots[0].transform.FindChild("ImageAncient").gameObject.activeSelf);
             Assert.Equal(Color.black, slots[1].transform.FindChild("ItemThumb").GetComponent<Image>().color);

@@ -101,6 +101,8 @@ public class DungeonTests
         rdInDun dun = lord.InDuns.Find(r => r.Code == 1003);
         Assert.Equal("1x 2", Flags());
         Assert.False(Forge);
+        Assert.Contains(Enumerable.Range(0, 50).Select(i => G.RandomRange(-5, 5)), v => v < 0);   // flags drop faster or slower
+        Immortal<SlidingMsgController>.instance.transform.position = new Vector3(0f, 300f, 0f);
 
         Return(Fight(2));
         Assert.Equal(2, dun.CurPlace);
@@ -110,6 +112,7 @@ public class DungeonTests
         BattleResultMenu result = Fight(3);
         bool unlocked = false, forge = false;
         Harness.RunUntil(delegate { unlocked |= Slid("token426"); forge |= Slid("token442"); return unlocked && forge; }, "unlock and forge messages");
+        Assert.All(UnityEngine.Object.FindObjectsOfType<SlidingMsg>(), m => Assert.True(m.transform.localPosition.y >= 0f));   // from the bottom slot up
         Assert.True(G.isMapOpened(41));
         Assert.True(lord.Maps.Find(r => r.Code == 41).Open);
         Assert.Equal(3, dun.CurPlace);
@@ -200,6 +203,14 @@ public class DungeonTests
         Assert.Equal("2", Key);
         Assert.Equal(1, lord.InDuns.Find(r => r.Code == 1003).Shortcut);
         Assert.Equal(1, G.GetInDunState(1003).Shortcut);
+
+        // place 2, then its result screen's forward button: on to place 3, the place it opens
+        BattleResultMenu result = Fight(2);
+        result.GetComponentInChildren<BattleResultButtons>().OnClickForward1();
+        Harness.RunUntil(delegate { return !result.gameObject.activeSelf; }, "battle of place 3");
+        Harness.RunUntil(delegate { return result.gameObject.activeSelf; }, "battle result, place 3", 6000);
+        Assert.Equal("Victory", result.FindComponentInChild<Text>("TextBattleResult").text);
+        Assert.Equal(3, lord.InDuns.Find(r => r.Code == 1003).CurPlace);
         Assert.Empty(Engine.Errors);
     }
 }

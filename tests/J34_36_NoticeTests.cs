@@ -130,6 +130,9 @@ public class NoticeTests
         Net.Send(new PT_CG_Item_GetList_RQ(), p => answered = true);
         Assert.Equal("Connection to the server was lost.", Message("error message"));
         Assert.Contains("Network Error", Harness.Log);
+        // asked again: not held back by the first try, the message again
+        Net.Send(new PT_CG_Item_GetList_RQ(), p => answered = true);
+        Assert.Equal("Connection to the server was lost.", Message("error message again"));
         Assert.False(Immortal<LoadIndicator>.instance.gameObject.activeSelf);
         Harness.Run(10);
         Assert.False(answered);

@@ -49,7 +49,7 @@ namespace ExtensionMethods
 
         public static void SetEquip(this rdItem item, bool bEquip = true)
         {
-            item.Equip = true;
+            item.Equip = bEquip;
             Singleton<Global>.instance.SetEquip(item.Slot, bEquip);
         }
 

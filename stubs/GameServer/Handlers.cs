@@ -383,7 +383,7 @@ namespace GameServer
             if (l.Info.Lv < Const.MazeEnterLv)
                 return Fail(rq, eErrorCode.MAZE_LEVEL_NOT_ENOUGH);
             fmDataMaze row;
-            if (!Table.Find<fmDataMaze>(eFmDataType.MAZE).TryGetValue(rq.m_nFloor, out row) || rq.m_nFloor >= l.Info.Floor)
+            if (!Table.Find<fmDataMaze>(eFmDataType.MAZE).TryGetValue(rq.m_nFloor, out row) || rq.m_nFloor > l.Info.Floor)
                 return Fail(rq, Refused);
             Search b = NewSearch(l, eBattleKind.Maze, -1, rq.m_nFloor);
             foreach (int mon in row.m_nArrAppearMon)
@@ -426,8 +426,7 @@ namespace GameServer
                 return Fail(rq, Refused);
             PT_CG_Maze_Clear_RS rs = new PT_CG_Maze_Clear_RS() { m_stat = l.Stat, m_rdLordInfo = l.Info };
             rs.m_discoveryRs = Reward(l, b, rs.m_items);
-            if (Table.Find<fmDataMaze>(eFmDataType.MAZE).ContainsKey(b.Place + 1))
-                l.Info.Floor = Math.Max(l.Info.Floor, b.Place + 2);
+            l.Info.Floor = Math.Max(l.Info.Floor, b.Place + 1);
             return rs;
         }
 

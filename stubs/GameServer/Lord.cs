@@ -93,11 +93,11 @@ namespace GameServer
                     l.InDuns.Add(new rdInDun() { Code = row.m_nInDunCode });
             }
 
-            // the menu lists the floors below Floor, so the first floor is open
+            // Floor is the next floor to clear: the first one
             int first = int.MaxValue;
             foreach (int floor in Table.Find<fmDataMaze>(eFmDataType.MAZE).Keys)
                 first = Math.Min(first, floor);
-            l.Info.Floor = first + 1;
+            l.Info.Floor = first;
             return l;
         }
 

@@ -255,11 +255,16 @@ namespace UnityEngine
         // Keeps the world position, as Unity's one-argument SetParent does.
         public void SetParent(Transform parent)
         {
+            SetParent(parent, true);
+        }
+
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
             Vector3 world = position;
             if (m_Parent != null) m_Parent.children.Remove(this);
             m_Parent = parent;
             if (parent != null) parent.children.Add(this);
-            position = world;
+            if (worldPositionStays) position = world;
             Rt.Sync(gameObject);
         }
 

@@ -112,7 +112,7 @@ namespace UnityEngine.UI
         }
 
         // A list, because SettingPopup counts and indexes it.
-        public List<Toggle> ActiveToggles() { return Members().FindAll(delegate(Toggle t) { return t.isOn; }); }
+        public IEnumerable<Toggle> ActiveToggles() { return Members().FindAll(delegate(Toggle t) { return t.isOn; }); }
     }
 
     public class InputField : Selectable

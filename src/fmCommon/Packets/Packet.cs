@@ -10,7 +10,7 @@ namespace fmCommon
     /// One packet as it goes over the wire.
     ///
     /// Header, 16 bytes, little-endian:
-    ///   0  int32  whole packet length, header included (at most 10240: the client's receive buffer)
+    ///   0  int32  whole packet length, header included (at most 10240: the client's packet limit)
     ///   4  int16  PacketType
     ///   6  int16  flags: bit 0 set = the body is deflated (Decompress inflates it)
     ///   8  int32  Code (FmPacket.Code: clear code, shop product code)
