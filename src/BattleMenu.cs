@@ -358,7 +358,7 @@ public class BattleMenu : AnimationMenuBase
         // Polls every frame until the response arrives or the game connection is lost. Without a
         // replay (a refused response, a lost connection) the fight ends as a loss on the result
         // screen, after the error message.
-        while (replay == null && !answered && NetworkBehaviour.instance.isConnectedGame)
+        while (!answered && NetworkBehaviour.instance.isConnectedGame)
             yield return null;
 
         if (replay == null)

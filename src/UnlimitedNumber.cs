@@ -168,7 +168,15 @@ public class UnlimitedNumber
 				num = num.Remove(num.Length - seperateNum, seperateNum);
 				seperateNum = Mathf.Min(num.Length, max_len);
 			}
-			// Zero limbs in front are dropped, so the limb count follows the magnitude.
+			DropZeroTopLimbs();
+		}
+		
+		/// <summary>
+		/// Zero limbs in front are dropped, so the limb count follows the magnitude and GetValue
+		/// writes no leading zero.
+		/// </summary>
+		void DropZeroTopLimbs()
+		{
 			while(values.Count > 1 && values[values.Count - 1] == 0)
 				values.RemoveAt(values.Count - 1);
 		}
@@ -257,9 +265,8 @@ public class UnlimitedNumber
 					resultNumber.values[i] += over_value;
 				}
 			}
-			// A borrow can empty the top limb; it is dropped so no leading zero is written.
-			while(resultNumber.values.Count > 1 && resultNumber.values[resultNumber.values.Count - 1] == 0)
-				resultNumber.values.RemoveAt(resultNumber.values.Count - 1);
+			// A borrow can empty the top limb.
+			resultNumber.DropZeroTopLimbs();
 			return resultNumber;
 		}
 		

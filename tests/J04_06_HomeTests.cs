@@ -261,7 +261,7 @@ public class HomeTests
 
         // the default language's file unreadable: no endless retry, the loaded texts stay
         string english = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources/Language/English");
-        System.IO.File.Move(english, english + ".off");
+        System.IO.File.Move(english, english + ".off", true);
         try
         {
             Lang.CurrentLanguage = SystemLanguage.English;
