@@ -291,8 +291,16 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
     {
         Logger.Log("<color=#00AF00>" + fp.GetPacketType() + "</color>");
         Packet packet = new Packet(fp);
-        m_clientAuth.Send(packet.GetBuffer(), 0, packet.GetPacketLen());
-        m_dispatcher.Add((PacketType)packet.GetPacketType() + 1, onPacket);
+
+        try
+        {
+            m_clientAuth.Send(packet.GetBuffer(), 0, packet.GetPacketLen());
+            m_dispatcher.Add((PacketType)packet.GetPacketType() + 1, onPacket);
+        }
+        catch (Exception e)
+        {
+            OnError(null, e);
+        }
     }
 
     public void Send(FmPacket fp, OnPacket onPacket, string targetServer = null)

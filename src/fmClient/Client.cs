@@ -46,6 +46,8 @@ namespace fmClient
             }
             catch (Exception e)
             {
+                // The failed socket is closed here, since the next Connect replaces it.
+                socket.Close();
                 OnError(null, e);
             }
         }
