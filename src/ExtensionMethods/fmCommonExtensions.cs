@@ -43,8 +43,7 @@ namespace ExtensionMethods
 
         public static string GetImageName(this rdItem item)
         {
-            string imgName = Singleton<DataTable>.instance.Table.Find<fmDataItem>(item.Code).m_strImage;
-            return imgName;
+            return Singleton<DataTable>.instance.Table.Find<fmDataItem>(item.Code).m_strImage;
         }
 
         public static void SetEquip(this rdItem item, bool bEquip = true)
@@ -58,7 +57,7 @@ namespace ExtensionMethods
             // Grades are compared by integer value, so Epic and every grade numbered above it is
             // broadcast. All qualifying items go out in one call, and nothing is sent when none
             // qualify.
-            var high = items.FindAll(r=> (int)r.Grade >= (int)eGrade.Epic);
+            var high = items.FindAll(r=> r.Grade >= eGrade.Epic);
             if(high.Count > 0)
             {
                 List<NotifyMsg.InitData> data = new List<NotifyMsg.InitData>();
@@ -92,7 +91,7 @@ namespace ExtensionMethods
             var setItems = itemList.FindAll(r => (r.AddOpts.ContainsSET(setOpt) && r.Equip == true));
             foreach (var item in setItems)
             {
-                setCnt += (int)item.AddOpts.Find(r => r.Kind == setOpt || (int)r.Kind == (int)eOption.xALLSET).Value;
+                setCnt += (int)item.AddOpts.Find(r => r.Kind == setOpt || r.Kind == eOption.xALLSET).Value;
             }
             return setCnt;
         }
@@ -106,7 +105,7 @@ namespace ExtensionMethods
             {
                 if (item.Kind == setOpt)
                     return true;
-                else if ((int)item.Kind == (int)eOption.xALLSET)
+                else if (item.Kind == eOption.xALLSET)
                     return true;
             }
             return false;
@@ -142,7 +141,7 @@ namespace ExtensionMethods
 
         /// <summary>
         /// Only weapons carry an element. The option's float value is cast to eElement. Every other
-        /// part, and any weapon without the option, gives Etc.
+        /// part, and any weapon without the option, gives NONE.
         /// </summary>
         public static eElement GetElement(this rdItem item)
         {
@@ -171,9 +170,9 @@ namespace ExtensionMethods
             // null for a missing kind, and .Value then throws.
             if (item.Parts == eParts.WEAPON)
             {
-                float minATK = item.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MINATK).Value;
-                float maxATK = item.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MAXATK).Value;
-                float critical = item.BaseOpt.Find(r => (int)r.Kind == (int)eOption.CriticalRate).Value;
+                float minATK = item.BaseOpt.Find(r => r.Kind == eOption.MINATK).Value;
+                float maxATK = item.BaseOpt.Find(r => r.Kind == eOption.MAXATK).Value;
+                float critical = item.BaseOpt.Find(r => r.Kind == eOption.CriticalRate).Value;
                 itemInfo += string.Format("<color=white>{0} ({1}~{2})      {3} {4}</color>\n",
                     Singleton<LanguageManager>.instance.Get(eOption.ATK.ToString()),
                     minATK,
@@ -199,16 +198,16 @@ namespace ExtensionMethods
         public static string ToUIString(this rdOption opt)
         {
             string optStr = opt.Kind.ToString();
-            string opStr = string.Format("{0} +{1}", Singleton<LanguageManager>.instance.Get(optStr), opt.Value);
+            string label = string.Format("{0} +{1}", Singleton<LanguageManager>.instance.Get(optStr), opt.Value);
             // The "%" suffix depends only on the enum name containing "Rate". Renaming an option
             // changes how it is displayed.
             if (optStr.Contains("Rate"))
-                opStr += "%";
+                label += "%";
 
             // A trailing "R" marks a remelted option.
             return string.Format("<color={0}>{1}</color> <color=white>{2}</color>",
                 szDicGradeColor[opt.Grade.ToeGrade()],
-                opStr,
+                label,
                 opt.Remelt == true ? "R" : string.Empty);
         }
 
@@ -268,7 +267,7 @@ namespace ExtensionMethods
                 newData.szValue = string.Empty;
                 newData.isCompareable = false;
             }
-            else if((int)opt.Kind == (int)eOption.CRUSHINGBLOW_RATE_ADD)
+            else if(opt.Kind == eOption.CRUSHINGBLOW_RATE_ADD)
             {
                 // The stored value is scaled by the formula's crushing-blow rate before display.
                 // Example: value 2 with a rate of 5 shows "+10%".
@@ -301,9 +300,9 @@ namespace ExtensionMethods
         /// gives green "+2", and 8 vs 10 gives red "-2". fmt formats the diff, so "{0:0.00}" turns
         /// 2 into "2.00".
         /// </summary>
-        static string ComparedString(float cv, float bv, string fmt = "{0}")
+        static string ComparedString(float current, float baseValue, string fmt = "{0}")
         {
-            float diff = cv - bv;
+            float diff = current - baseValue;
             if (diff < 0)
             {
                 return string.Format("<color=red>" + fmt + "</color>", diff);
@@ -375,13 +374,13 @@ namespace ExtensionMethods
             // both items must be weapons here.
             if (baseItem.Parts == eParts.WEAPON)
             {
-                float minATK = compItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MINATK).Value;
-                float maxATK = compItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MAXATK).Value;
-                float critical = compItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.CriticalRate).Value;
+                float minATK = compItem.BaseOpt.Find(r => r.Kind == eOption.MINATK).Value;
+                float maxATK = compItem.BaseOpt.Find(r => r.Kind == eOption.MAXATK).Value;
+                float critical = compItem.BaseOpt.Find(r => r.Kind == eOption.CriticalRate).Value;
 
-                float bMinATK = baseItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MINATK).Value;
-                float bMaxATK = baseItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MAXATK).Value;
-                float bCritical = baseItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.CriticalRate).Value;
+                float bMinATK = baseItem.BaseOpt.Find(r => r.Kind == eOption.MINATK).Value;
+                float bMaxATK = baseItem.BaseOpt.Find(r => r.Kind == eOption.MAXATK).Value;
+                float bCritical = baseItem.BaseOpt.Find(r => r.Kind == eOption.CriticalRate).Value;
                 // Placeholders {5}..{7} hold the coloured deltas. They follow the attack range and
                 // the critical value.
                 itemInfo += string.Format("<color=white>{0} ({1}~{2})({5}~{6})      {3} {4}{7}</color>\n",
@@ -410,8 +409,8 @@ namespace ExtensionMethods
 
                 foreach (var opt in baseItem.BaseOpt)
                 {
-                    var bOpt = compItem.BaseOpt.Find(r => r.Kind == opt.Kind);
-                    if (bOpt == null)
+                    var compOpt = compItem.BaseOpt.Find(r => r.Kind == opt.Kind);
+                    if (compOpt == null)
                         itemInfo += string.Format("<color=grey>{0}</color> <color=red>-{1}</color>\n",
                             Singleton<LanguageManager>.instance.Get(opt.Kind.ToString()),
                             opt.Value);
@@ -430,8 +429,8 @@ namespace ExtensionMethods
 
             foreach (var opt in baseItem.AddOpts)
             {
-                var bOpt = compItem.AddOpts.Find(r => r.Kind == opt.Kind);
-                if (bOpt == null)
+                var compOpt = compItem.AddOpts.Find(r => r.Kind == opt.Kind);
+                if (compOpt == null)
                     itemInfo += string.Format("<color=grey>{0}</color> <color=red>-{1}</color>\n",
                         Singleton<LanguageManager>.instance.Get(opt.Kind.ToString()),
                         opt.Value);
@@ -452,15 +451,15 @@ namespace ExtensionMethods
             List<ItemOptionItem.InitData> dataList = new List<ItemOptionItem.InitData>();
             if (item.Parts == eParts.WEAPON)
             {
-                float minATK = item.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MINATK).Value;
-                float maxATK = item.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MAXATK).Value;
+                float minATK = item.BaseOpt.Find(r => r.Kind == eOption.MINATK).Value;
+                float maxATK = item.BaseOpt.Find(r => r.Kind == eOption.MAXATK).Value;
 
                 var info = new ItemOptionItem.InitData();
                 info.szKind = string.Format("{0}", Singleton<LanguageManager>.instance.Get(eOption.ATK.ToString()));
                 info.szValue = string.Format("{0}~{1}", minATK.OptionValueToString(), maxATK.OptionValueToString());
                 dataList.Add(info);
 
-                var crtOpt = item.BaseOpt.Find(r => (int)r.Kind == (int)eOption.CriticalRate);
+                var crtOpt = item.BaseOpt.Find(r => r.Kind == eOption.CriticalRate);
                 info = crtOpt.ToUIStringData();
                 dataList.Add(info);
             }
@@ -541,11 +540,11 @@ namespace ExtensionMethods
             List<ItemOptionItem.InitData> dataList = new List<ItemOptionItem.InitData>();
             if (baseItem.Parts == eParts.WEAPON)
             {
-                float minATK = compItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MINATK).Value;
-                float maxATK = compItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MAXATK).Value;
+                float minATK = compItem.BaseOpt.Find(r => r.Kind == eOption.MINATK).Value;
+                float maxATK = compItem.BaseOpt.Find(r => r.Kind == eOption.MAXATK).Value;
 
-                float bMinATK = baseItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MINATK).Value;
-                float bMaxATK = baseItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.MAXATK).Value;
+                float bMinATK = baseItem.BaseOpt.Find(r => r.Kind == eOption.MINATK).Value;
+                float bMaxATK = baseItem.BaseOpt.Find(r => r.Kind == eOption.MAXATK).Value;
 
                 var info = new ItemOptionItem.InitData();
                 info.szKind = string.Format("{0}", Singleton<LanguageManager>.instance.Get(eOption.ATK.ToString()));
@@ -553,8 +552,8 @@ namespace ExtensionMethods
                     ComparedString(minATK, bMinATK), ComparedString(maxATK, bMaxATK));
                 dataList.Add(info);
 
-                var crtOpt = compItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.CriticalRate);
-                var bCrtOpt = baseItem.BaseOpt.Find(r => (int)r.Kind == (int)eOption.CriticalRate);
+                var crtOpt = compItem.BaseOpt.Find(r => r.Kind == eOption.CriticalRate);
+                var bCrtOpt = baseItem.BaseOpt.Find(r => r.Kind == eOption.CriticalRate);
                 info = crtOpt.ToUIStringData();
                 // Critical rate deltas show two decimals. bCrtOpt must exist, just as crtOpt must.
                 info.szValue += string.Format(" ({0})", ComparedString(crtOpt.Value, bCrtOpt.Value, "{0:0.00}"));
@@ -579,8 +578,8 @@ namespace ExtensionMethods
                 {
                     foreach (var opt in baseItem.BaseOpt)
                     {
-                        var bOpt = compItem.BaseOpt.Find(r => r.Kind == opt.Kind);
-                        if (bOpt == null)
+                        var compOpt = compItem.BaseOpt.Find(r => r.Kind == opt.Kind);
+                        if (compOpt == null)
                         {
                             var info = new ItemOptionItem.InitData();
                             info.szKind = string.Format("<color=grey>{0}</color>", Singleton<LanguageManager>.instance.Get(opt.Kind.ToString()));
@@ -637,8 +636,8 @@ namespace ExtensionMethods
             {
                 foreach (var opt in baseItem.AddOpts)
                 {
-                    var bOpt = compItem.AddOpts.Find(r => r.Kind == opt.Kind);
-                    if (bOpt == null)
+                    var compOpt = compItem.AddOpts.Find(r => r.Kind == opt.Kind);
+                    if (compOpt == null)
                     {
                         var info = new ItemOptionItem.InitData();
                         info.szKind = string.Format("<color=grey>{0}</color>", Singleton<LanguageManager>.instance.Get(opt.Kind.ToString()));
@@ -707,13 +706,13 @@ namespace ExtensionMethods
 
         public static string GetOptionRange(this eOption opt, rdItem parentItem, bool bIncludeEpicOpt = true)
         {
-            // The last argument is true when Beyond is Negative or any value numbered above it.
+            // The last argument is true when Beyond is ANCIENT or any value numbered above it.
             float min = Formula.theOptRangeDisplayer.GetValue(parentItem.Lv, 
                 opt,
-                Formula.eMinMax.MIN, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
+                Formula.eMinMax.MIN, parentItem.Beyond >= eBeyond.ANCIENT);
             float max = Formula.theOptRangeDisplayer.GetValue(parentItem.Lv,
                 opt,
-                Formula.eMinMax.MAX, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
+                Formula.eMinMax.MAX, parentItem.Beyond >= eBeyond.ANCIENT);
 
             if (opt.ToString().Contains("Rate"))
                 return string.Format("({0}% ~ {1}%)",
@@ -729,10 +728,10 @@ namespace ExtensionMethods
         {
             float min = Formula.theOptRangeDisplayer.GetBaseValue(parentItem.Lv,
                 opt,
-                Formula.eMinMax.MIN, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
+                Formula.eMinMax.MIN, parentItem.Beyond >= eBeyond.ANCIENT);
             float max = Formula.theOptRangeDisplayer.GetBaseValue(parentItem.Lv,
                 opt,
-                Formula.eMinMax.MAX, (int)parentItem.Beyond >= (int)eBeyond.ANCIENT);
+                Formula.eMinMax.MAX, parentItem.Beyond >= eBeyond.ANCIENT);
 
             if (opt.ToString().Contains("Rate"))
                 return string.Format("({0}% ~ {1}%)",
@@ -795,7 +794,7 @@ namespace ExtensionMethods
             if (mon.m_eTrait != eTrait.Common)
                 fullName += Singleton<LanguageManager>.instance.Get("eTrait." + mon.m_eTrait.ToString());
 
-            return string.Format(sz[(int)mon.m_eRareLv], fullName, Singleton<LanguageManager>.instance.Get(mon.m_strNameCode));
+            return string.Format(sz[mon.m_eRareLv], fullName, Singleton<LanguageManager>.instance.Get(mon.m_strNameCode));
         }
 
         /// <summary>
