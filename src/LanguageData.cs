@@ -13,9 +13,7 @@ public class LanguageData
 
     public string Add(string content)
     {
-        string result = string.Empty;
-
-        return result;
+        return string.Empty;
     }
 
     public void Clear()

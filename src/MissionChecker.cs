@@ -81,9 +81,7 @@ public class MissionChecker : Immortal<MissionChecker>
     {
         if (ContainsKey(missionType))
         {
-            List<MCData> alist = GetMissionList(missionType);
-
-            foreach (MCData data in alist)
+            foreach (MCData data in GetMissionList(missionType))
             {
                 data.value.Condition++;
                 data.bModify = true;
@@ -157,11 +155,11 @@ public class MissionChecker : Immortal<MissionChecker>
                 rq.m_nCode = data.value.Code;
                 rq.m_nCondition = data.value.Condition;
 
-                Packet spacket = new Packet(rq);
+                Packet packet = new Packet(rq);
 
-                Array.Copy(spacket.GetBuffer(), 0, intergratedBuff, length, spacket.GetPacketLen());
+                Array.Copy(packet.GetBuffer(), 0, intergratedBuff, length, packet.GetPacketLen());
 
-                length += spacket.GetPacketLen();
+                length += packet.GetPacketLen();
             }
         }
 

@@ -279,7 +279,7 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
             m_clientGame.Send(packet.GetBuffer(), 0, packet.GetPacketLen());
             // The response is awaited under the request type plus one, so every response type must
             // directly follow its request in PacketType.
-            m_dispatcher.Add((PacketType)packet.GetPacketType() + 1, onPacket);
+            m_dispatcher.Add(packet.GetPacketType() + 1, onPacket);
         }
         catch (Exception e)
         {
@@ -295,7 +295,7 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
         try
         {
             m_clientAuth.Send(packet.GetBuffer(), 0, packet.GetPacketLen());
-            m_dispatcher.Add((PacketType)packet.GetPacketType() + 1, onPacket);
+            m_dispatcher.Add(packet.GetPacketType() + 1, onPacket);
         }
         catch (Exception e)
         {
@@ -525,10 +525,10 @@ public class NetworkBehaviour : Immortal<NetworkBehaviour>
     {
         // Reconnect re-enters the world first, then sends the stored request again once the
         // enter-world response arrives.
-        using (PT_CG_Lord_EnterWorld_RQ author = new PT_CG_Lord_EnterWorld_RQ())
+        using (PT_CG_Lord_EnterWorld_RQ req = new PT_CG_Lord_EnterWorld_RQ())
         {
-            author.m_strToken = Singleton<Global>.instance.Token;
-            SendGame(author, packet => 
+            req.m_strToken = Singleton<Global>.instance.Token;
+            SendGame(req, packet => 
             {
                 SendGame(retryPacket, retryOnPacket);
                 retryPacket = null;

@@ -88,9 +88,9 @@ public class SearchRequest : Immortal<SearchRequest>
 			packet.m_nCode = selPlace;
 			packet.m_nCount = 5;
 
-			NetworkBehaviour.instance.Send(packet, (packet1) => {
-				int clearCode = packet1.Code();
-				using (var response = packet1.Parse<PT_CG_Explore_Search_RS>(onErrorSearch)) {
+			NetworkBehaviour.instance.Send(packet, (reply) => {
+				int clearCode = reply.Code();
+				using (var response = reply.Parse<PT_CG_Explore_Search_RS>(onErrorSearch)) {
 					if (response != null) {
 						playcount += 1;
 						battleData = new BattleMenu.InitData() { 
@@ -113,9 +113,9 @@ public class SearchRequest : Immortal<SearchRequest>
 		{
 			packet.m_nFloor = selPlace;
 
-			NetworkBehaviour.instance.Send(packet, (packet1) => {
-				int clearCode = packet1.Code();
-				using (var response = packet1.Parse<PT_CG_Maze_Search_RS>(onErrorSearch)) {
+			NetworkBehaviour.instance.Send(packet, (reply) => {
+				int clearCode = reply.Code();
+				using (var response = reply.Parse<PT_CG_Maze_Search_RS>(onErrorSearch)) {
 					if (response != null) {
 						playcount += 1;
 						Global.instance.EnterMazeFloor = selPlace;
@@ -143,9 +143,9 @@ public class SearchRequest : Immortal<SearchRequest>
 			packet.m_nInDunCode = InDunCode;
 			packet.m_nPlace = selPlace;
 
-			NetworkBehaviour.instance.Send(packet, (packet1) => {
-				int clearcode = packet1.Code();
-				using (var response = packet1.Parse<PT_CG_InDun_Search_RS>(onErrorSearch)) {
+			NetworkBehaviour.instance.Send(packet, (reply) => {
+				int clearcode = reply.Code();
+				using (var response = reply.Parse<PT_CG_InDun_Search_RS>(onErrorSearch)) {
 					if(response != null){
 						playcount += 1;
 						battleData = new BattleMenu.InitData() { 
@@ -174,15 +174,15 @@ public class SearchRequest : Immortal<SearchRequest>
 		{
 			packet.m_eLevel = (eLevel)selPlace;
 
-			NetworkBehaviour.instance.Send(packet, (packet1) => {
-				using (var response = packet1.Parse<PT_CG_DragonTomb_Search_RS>(onErrorSearch)) {
+			NetworkBehaviour.instance.Send(packet, (reply) => {
+				using (var response = reply.Parse<PT_CG_DragonTomb_Search_RS>(onErrorSearch)) {
 					if (response != null) {
 						Global.instance.SetData(response.m_rdLordInfo);
 						battleData = new BattleMenu.InitData() { 
 							kind = eBattleKind.Lair, 
 							areaCode = -2, 
 							place = selPlace, 
-							clearcode = packet1.Code(), 
+							clearcode = reply.Code(), 
 							discoveries = response.m_list, 
 							stat = response.m_rdStat 
 						};

@@ -260,9 +260,9 @@ public class TitleMenu : GameBehaviour {
                         Singleton<Global>.instance.SetData(rs.m_rdInDuns);
                         Singleton<Global>.instance.MissionBase = rs.m_missionBase;
 
-                        using (PT_CG_Auth_GetConstant_RQ attack = new PT_CG_Auth_GetConstant_RQ())
+                        using (PT_CG_Auth_GetConstant_RQ constRq = new PT_CG_Auth_GetConstant_RQ())
                         {
-                            Immortal<NetworkBehaviour>.instance.Send(attack, onReceivedGameConst);
+                            Immortal<NetworkBehaviour>.instance.Send(constRq, onReceivedGameConst);
                         }
                     }
                 }
@@ -373,9 +373,9 @@ public class TitleMenu : GameBehaviour {
                 Singleton<Global>.instance.SetData(rs.m_rdInDuns);
                 Singleton<Global>.instance.MissionBase = rs.m_missionBase;
 
-                using (PT_CG_Auth_GetConstant_RQ attack = new PT_CG_Auth_GetConstant_RQ())
+                using (PT_CG_Auth_GetConstant_RQ constRq = new PT_CG_Auth_GetConstant_RQ())
                 {
-                    Immortal<NetworkBehaviour>.instance.Send(attack, onReceivedGameConst);
+                    Immortal<NetworkBehaviour>.instance.Send(constRq, onReceivedGameConst);
                 }
             }
         }

@@ -124,16 +124,14 @@ public class UnlimitedNumber
 		UnlimitNumberContainer c1Container = new UnlimitNumberContainer(c1.strNumber);
 		UnlimitNumberContainer c2Container = new UnlimitNumberContainer(c2.strNumber);
 		UnlimitNumberContainer calcContainer = c1Container + c2Container;
-		UnlimitedNumber val = new UnlimitedNumber(calcContainer.GetValue());
-		return val;
+		return new UnlimitedNumber(calcContainer.GetValue());
 	}
 	public static UnlimitedNumber operator - (UnlimitedNumber c1, UnlimitedNumber c2)
 	{
 		UnlimitNumberContainer c1Container = new UnlimitNumberContainer(c1.strNumber);
 		UnlimitNumberContainer c2Container = new UnlimitNumberContainer(c2.strNumber);
 		UnlimitNumberContainer calcContainer = c1Container - c2Container;
-		UnlimitedNumber val = new UnlimitedNumber(calcContainer.GetValue());
-		return val;
+		return new UnlimitedNumber(calcContainer.GetValue());
 	}
 	
 	public class UnlimitNumberContainer
@@ -163,8 +161,7 @@ public class UnlimitedNumber
 			int seperateNum = Mathf.Min(num.Length, max_len);
 			while(seperateNum > 0)
 			{
-				string tmp = num.Substring(num.Length - seperateNum, seperateNum);
-				values.Add(long.Parse(tmp));
+				values.Add(long.Parse(num.Substring(num.Length - seperateNum, seperateNum)));
 				num = num.Remove(num.Length - seperateNum, seperateNum);
 				seperateNum = Mathf.Min(num.Length, max_len);
 			}
@@ -213,11 +210,11 @@ public class UnlimitedNumber
 			UnlimitNumberContainer resultNumber = new UnlimitNumberContainer();
 			
 			int iter = 0;
-			long addAck = 0;
+			long carry = 0;
 			// The loop keeps running while a carry remains, adding a new top limb when the highest
 			// limb overflows. Two limbs plus a carry sum to under 2*10^18, well inside the range
 			// of long.
-			for(int max = Mathf.Max(c1.values.Count, c2.values.Count); max > iter || 0 != addAck; ++iter)
+			for(int max = Mathf.Max(c1.values.Count, c2.values.Count); max > iter || 0 != carry; ++iter)
 			{
 				long left = 0, right = 0;
 				if(c1.values.Count > iter)
@@ -229,11 +226,11 @@ public class UnlimitedNumber
 					right = c2.values[iter];
 				}
 				
-				long number = left + right + addAck;
-				addAck = 0;
+				long number = left + right + carry;
+				carry = 0;
 				if(number > max_valid_value)
 				{
-					addAck = 1;
+					carry = 1;
 					number -= over_value;
 				}
 				

@@ -158,7 +158,7 @@ namespace fmClient
                 }
 
                 PopupManager.PopupWindowParams param = new PopupManager.PopupWindowParams();
-                param.contents = strGetParam.ToString();
+                param.contents = strGetParam;
                 Immortal<PopupManager>.instance.Open("Prefabs/MessagePopup", param);
             }
         }
