@@ -137,18 +137,18 @@ public class AnimationMenuBase : GameBehaviour
     /// </summary>
     private Hashtable BuildTweenHashTable(Vector3 topos, bool bShow, Hashtable ht)
     {
-        bool retHandler = false;
+        bool disableCallback = false;
 
         // CallBack Menu Behavior
         if (ht.ContainsKey("DisableCallback"))
         {
             // Cast assumes a bool value; any other type throws here.
-            retHandler = (bool)ht["DisableCallback"];
+            disableCallback = (bool)ht["DisableCallback"];
             ht.Remove("DisableCallback");
         }
         
         // Set CallBack Function
-        if (retHandler == false)
+        if (disableCallback == false)
         {
             ht["oncompletetarget"] = gameObject;
             

@@ -44,10 +44,10 @@ public class BattleResultButtons : GameBehaviour
 
     protected override void DirtyUpdate()
     {        
-        System.Action a;
+        System.Action activeFunc;
         // A kind with no entry leaves the buttons in their current state.
-        if (dicActiveFunc.TryGetValue(data.kind, out a))
-            a.Invoke();
+        if (dicActiveFunc.TryGetValue(data.kind, out activeFunc))
+            activeFunc.Invoke();
     }
     void ActiveForExplore()
     {

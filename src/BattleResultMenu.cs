@@ -66,9 +66,7 @@ public class BattleResultMenu : AnimationMenuBase {
 
         
         if(data.rewards != null) {
-            var rewardDataList = data.rewards.ToInitDataList();
-
-            foreach(var item in rewardDataList) {
+            foreach(var item in data.rewards.ToInitDataList()) {
                 // Zero or negative reward amounts get no text row.
                 if(item.value > 0) {
                     AddRewardText(item);
@@ -100,9 +98,9 @@ public class BattleResultMenu : AnimationMenuBase {
         }
     }
 
-    void AddRewardText(ObtainRewardTextItem.InitData data) {
+    void AddRewardText(ObtainRewardTextItem.InitData reward) {
         GameObject go = this.LoadPrefab("Prefabs/ObtainRewardTextItem", rewardTextContainer);
-        go.SendMessage("InitUIData", data);
+        go.SendMessage("InitUIData", reward);
     }
 
     public void ReturnExplore()

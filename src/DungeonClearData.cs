@@ -94,9 +94,9 @@ public class DungeonClearData : Singleton<DungeonClearData>
         if (string.IsNullOrEmpty(data))
             return;
 
-        var tmp = data.Split('|');
+        var dungeonEntries = data.Split('|');
 
-        foreach (var item in tmp)
+        foreach (var item in dungeonEntries)
         {
             var row = item.Split(',');
             if (row.Length == 0)

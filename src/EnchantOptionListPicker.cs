@@ -60,7 +60,7 @@ public class EnchantOptionListPicker : Singleton<EnchantOptionListPicker> {
 		if (remeltTop) {
 			// Only the first add-option marked Remelt is used. If the item has none, the order
 			// stays unchanged.
-			rdOption remelt = item.AddOpts.Find(r=>{bool remelt=true; return r.Remelt==remelt;});
+			rdOption remelt = item.AddOpts.Find(r=>r.Remelt);
 			if (remelt != null) {
 				// Removing before inserting keeps the option from appearing twice. If it is not an
 				// epic option, it is simply added at index 0.

@@ -62,12 +62,12 @@ public class GameBehaviour : MonoBehaviour
     {
         // Passing true includes inactive children, and the results also include this object's own
         // transform; the first name match is returned.
-        Transform[] Children = this.GetComponentsInChildren<Transform>(true);
-        foreach (Transform trans_child in Children)
+        Transform[] children = this.GetComponentsInChildren<Transform>(true);
+        foreach (Transform child in children)
         {
-            if(trans_child.name == name)
+            if(child.name == name)
             {
-                return trans_child.gameObject;
+                return child.gameObject;
             }
         }
 

@@ -17,7 +17,7 @@ public class HomeMenu : AnimationMenuBase {
 
     Dictionary<int, EquipSlot> dicEquipSlot = new Dictionary<int, EquipSlot>();
 
-    GameObject StatAlert;
+    GameObject statAlert;
 
     int SelectedEquipSlotIdx {
         get; set;
@@ -30,7 +30,7 @@ public class HomeMenu : AnimationMenuBase {
         textHp = this.FindComponentInChild<Text>("TextValueHp");
 
         textTip = this.FindComponentInChild<Text>("TipText");
-        StatAlert = FindComponentInChild("TextStatAlert");
+        statAlert = FindComponentInChild("TextStatAlert");
         dicEquipSlot.Clear();
 
         // Slots are keyed by slotIdx and start with empty placeholder items; duplicate indices
@@ -68,9 +68,9 @@ public class HomeMenu : AnimationMenuBase {
         }
 
         if (Singleton<Global>.instance.LordStat.Point > 0) {
-            StatAlert.SetActive(true);
+            statAlert.SetActive(true);
         } else {
-            StatAlert.SetActive(false);
+            statAlert.SetActive(false);
         }
     }
 
@@ -118,11 +118,8 @@ public class HomeMenu : AnimationMenuBase {
 
     public void OnClickEquipSlot(int idx) {
         // The slot index is used directly as the eParts value.
-        var selPart = (eParts)(0 + idx);
-        var equipedItem = Singleton<Global>.instance.ItemList.Find(r => {
-            bool isEquiped = true;
-            return r.Parts == selPart && r.Equip == isEquiped;
-        });
+        var selPart = (eParts)idx;
+        var equipedItem = Singleton<Global>.instance.ItemList.Find(r => r.Parts == selPart && r.Equip);
 
         if (equipedItem != null) {
             Immortal<PopupManager>.instance.Open("Prefabs/ItemPreviewPopup", equipedItem);

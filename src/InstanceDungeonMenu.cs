@@ -32,21 +32,21 @@ public class InstanceDungeonMenu : GameBehaviour
 	{
 		base.Awake ();
 
-		var t = Singleton<DataTable>.instance.Table.Find<fmDataInDun> (eFmDataType.InDungeon);
+		var rows = Singleton<DataTable>.instance.Table.Find<fmDataInDun> (eFmDataType.InDungeon);
 		_table = new List<fmDataInDun> ();
-		foreach (var table in t) {
-			_table.Add (table.Value);
+		foreach (var row in rows) {
+			_table.Add (row.Value);
 		}
 		// Rows are kept only for this dungeon's code, so dungeoncode must be set before Awake
 		// runs.
 		_table = _table.FindAll (r => r.m_nInDunCode == dungeoncode);
 		// The boss place is the highest-numbered boss row below place 20; if no such row exists,
-		// temp[0] throws.
-		var temp = _table.FindAll (r => r.m_nBoss > 0 && r.m_nPlace < 20);
-		// Sorts descending by place, so temp[0] holds the largest boss place, e.g. boss rows at 5
+		// bossRows[0] throws.
+		var bossRows = _table.FindAll (r => r.m_nBoss > 0 && r.m_nPlace < 20);
+		// Sorts descending by place, so bossRows[0] holds the largest boss place, e.g. boss rows at 5
 		// and 12 give 12.
-		temp.Sort ((first, next) => { return next.m_nPlace.CompareTo (first.m_nPlace); });
-		bossPlace = temp [0].m_nPlace;
+		bossRows.Sort ((first, next) => { return next.m_nPlace.CompareTo (first.m_nPlace); });
+		bossPlace = bossRows [0].m_nPlace;
 
 		textKey = this.FindComponentInChild<Text> ("TextAmount");
 		forgeOpen = FindComponentInChild ("ImageOpen");
@@ -213,7 +213,7 @@ public class InstanceDungeonMenu : GameBehaviour
 		// Flags fall from a fixed height of 279 in local UI units.
 		start.y = 279;
 
-		float yDist = start.y - (float)destPos.y;
+		float yDist = start.y - destPos.y;
 		// Fall time grows with distance but is capped at 0.2 s, then shifted by -0.05 to 0.04 s;
 		// e.g. destination y 79 gives 200/1000 = 0.2 s, so 0.15 to 0.24 s.
 		float rate = Mathf.Min (yDist / 1000.0f, 0.2f);
@@ -287,8 +287,8 @@ public class InstanceDungeonMenu : GameBehaviour
 		if (dunState.Forge == 0) {
 			// Dungeon 1005 opens the mythic craft popup; every other dungeon opens the ancient
 			// one.
-			var name = dungeoncode == 1005 ? "Prefabs/MythicCraftPopup" : "Prefabs/AncientCraftPopup";
-			var popup = Immortal<PopupManager>.instance.Open (name, dungeoncode, result => {
+			var popupPath = dungeoncode == 1005 ? "Prefabs/MythicCraftPopup" : "Prefabs/AncientCraftPopup";
+			Immortal<PopupManager>.instance.Open (popupPath, dungeoncode, result => {
 				if (result != null) {
 					var target = (InventoryMenuCraft.CraftTarget)result;
 					// Any target not marked Ancient is sent as a mythic request.
@@ -304,7 +304,7 @@ public class InstanceDungeonMenu : GameBehaviour
 	protected override void DirtyUpdate ()
 	{
 		if( craftItem != null ) {
-			var popup = Immortal<PopupManager>.instance.Open ("Prefabs/ItemPreviewPopup", craftItem);
+			Immortal<PopupManager>.instance.Open ("Prefabs/ItemPreviewPopup", craftItem);
 			craftItem = null;
 		}
 	}
@@ -313,7 +313,7 @@ public class InstanceDungeonMenu : GameBehaviour
 	{
 		yield return new WaitForFixedUpdate ();
 		yield return new WaitForFixedUpdate ();
-		var popup = Immortal<PopupManager>.instance.Open ("Prefabs/ItemPreviewPopup", craftItem);
+		Immortal<PopupManager>.instance.Open ("Prefabs/ItemPreviewPopup", craftItem);
 	}
 
 	void uptoAncient (InventoryMenuCraft.CraftTarget target)

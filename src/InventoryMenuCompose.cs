@@ -49,9 +49,7 @@ public class InventoryMenuCompose : InventoryMenuBase
 	{
 		scrollList.Clear ();
 
-		var items = GetFilteredItemList ();
-
-		foreach(var item in items) {
+		foreach(var item in GetFilteredItemList ()) {
 			var obj = scrollList.AddItem ("Prefabs/ComposeListItem", item);
 			obj.GetComponent<ToggleCustom> ().group = group;
 		}

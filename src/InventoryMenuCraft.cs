@@ -60,8 +60,8 @@ public class InventoryMenuCraft : InventoryMenuBase
 		// not pile up.
 		foreach(Transform opt in baseOptContainer)
 			Destroy(opt.gameObject);
-		foreach(Transform item1 in addOptContainer)
-			Destroy(item1.gameObject);
+		foreach(Transform opt in addOptContainer)
+			Destroy(opt.gameObject);
 
 		imgElement.enabled = false;
 

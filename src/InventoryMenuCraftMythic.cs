@@ -55,8 +55,8 @@ public class InventoryMenuCraftMythic : InventoryMenuBase
 	{
 		foreach(Transform opt in baseOptContainer)
 			Destroy(opt.gameObject);
-		foreach(Transform item1 in addOptContainer)
-			Destroy(item1.gameObject);
+		foreach(Transform child in addOptContainer)
+			Destroy(child.gameObject);
 
 		imgElement.enabled = false;
 

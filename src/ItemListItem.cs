@@ -7,7 +7,7 @@ public class ItemListItem : GameBehaviour, IScrollListItem {
 	fmCommon.rdItem item;
 	
 	Image imgFrame, imgThumb, imgElement;
-	GameObject isNew;	
+	GameObject newTag;	
 	GameObject EquipTag;
 	Image ancientFrame;
 	
@@ -19,7 +19,7 @@ public class ItemListItem : GameBehaviour, IScrollListItem {
 		imgThumb = FindComponentInChild<Image> ("ItemThumb");
 		imgElement = FindComponentInChild<Image> ("ImageElement");
 		EquipTag = FindComponentInChild ("EquipTag");
-		isNew = FindComponentInChild ("ImageNew");
+		newTag = FindComponentInChild ("ImageNew");
 		ancientFrame = FindComponentInChild<Image> ("ImageAncient");
 	}
 	
@@ -43,7 +43,7 @@ public class ItemListItem : GameBehaviour, IScrollListItem {
 		imgThumb.sprite = Singleton<SpriteManager>.instance.GetUISprite(item.GetImageName ());
 		imgThumb.color = Color.white;
 		EquipTag.SetActive (item.Equip);
-		isNew.SetActive(item.isNew());
+		newTag.SetActive(item.isNew());
 
 		ancientFrame.gameObject.SetActive(item.Beyond != fmCommon.eBeyond.NONE);
 		switch (item.Beyond)
@@ -75,7 +75,7 @@ public class ItemListItem : GameBehaviour, IScrollListItem {
 		{
 			// Viewing an item clears its "new" badge right away.
 			item.SetOld();
-			isNew.SetActive(item.isNew());
+			newTag.SetActive(item.isNew());
 		
 			SendMessageUpwards ("onSelectItem", item);
 		} 

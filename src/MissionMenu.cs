@@ -71,9 +71,9 @@ public class MissionMenu : AnimationMenuBase {
 	          if(res.IsLevelUp) {
 	          	// Shows one level-up message per level gained. This must run before SetData
 	          	// overwrites LordLevel, or the count becomes zero.
-	          	var unLevelCnt = res.m_rdLordInfo.Lv - Global.instance.LordLevel;
+	          	var levelUpCnt = res.m_rdLordInfo.Lv - Global.instance.LordLevel;
 
-	          	for(var i = 0; i < unLevelCnt; i++) {
+	          	for(var i = 0; i < levelUpCnt; i++) {
 	          		Immortal<SlidingMsgController>.instance.AddMsg(Singleton<LanguageManager>.instance.Get("token335"));
 	          	}
 	          }

@@ -61,7 +61,7 @@ public class PopupManager : Immortal<PopupManager>
 		// popup keeps its prefab setting.
 		NonBlockRaycastToAllCanvasGroups ();
 
-		GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load(prefabName)) as GameObject;
+		GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load(prefabName));
 		// Stays inactive until PopupWindow.Init activates it, so OnEnable and OnShow run after the
 		// parameters are set.
 		obj.SetActive(false);

@@ -10,7 +10,7 @@ public class RankListItem : GameBehaviour {
 	Text textUserName;
 	Text textFloor;
 
-	fmRanker rank;
+	fmRanker ranker;
 
 	public RankListItem() {
 	}
@@ -23,18 +23,18 @@ public class RankListItem : GameBehaviour {
 	}
 
 	public override void InitUIData(object obj) {
-		rank = obj as fmRanker;
+		ranker = obj as fmRanker;
 		SetDirty(true);
 	}
 
 	protected override void DirtyUpdate() {
-		textRank.text = string.Format("{0}.", rank.Rank);
-		textUserName.text = rank.Name;
-		textFloor.text = string.Format("{0} F", rank.Floor);
+		textRank.text = string.Format("{0}.", ranker.Rank);
+		textUserName.text = ranker.Name;
+		textFloor.text = string.Format("{0} F", ranker.Floor);
 	}
 
 	public void OnClickUser() {
 		// Handled by MazeRankMenu.onRequestUserInfo with the player's name.
-		SendMessageUpwards("onRequestUserInfo", rank.Name);
+		SendMessageUpwards("onRequestUserInfo", ranker.Name);
 	}
 }

@@ -46,8 +46,8 @@ public class SettingPopup : PopupWindow {
 			var activeToggle = group.ActiveToggles().First();
 			// "ToggleKorean" becomes "Korean"; Enum.Parse throws for a name that is not a
 			// SystemLanguage.
-			var img = activeToggle.name.Replace("Toggle", string.Empty).Trim();
-			var lang = (SystemLanguage)System.Enum.Parse(typeof(SystemLanguage), img);
+			var langName = activeToggle.name.Replace("Toggle", string.Empty).Trim();
+			var lang = (SystemLanguage)System.Enum.Parse(typeof(SystemLanguage), langName);
 
 			LanguageManager.instance.CurrentLanguage = lang;
 

@@ -30,7 +30,7 @@ public class SlidingMsgController : Immortal<SlidingMsgController>
 			if( msgQueue.Count > 0 ) {
 				MoveUpMsgs();
 				string msg = msgQueue.Dequeue() as string;
-				GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Common/SlidingMsg")) as GameObject;
+				GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Common/SlidingMsg"));
 
 				// Keeps the local position OnEnable gave it, so the message starts at the bottom slot.
 				obj.transform.SetParent(transform, false);

@@ -263,9 +263,9 @@ public class StatSummaryItem : GameBehaviour
         textKind.text = string.Format("<color=#50ff2F>{0}</color>", Singleton<LanguageManager>.instance.Get(data.option.ToString()));
         textKind.rectTransform.anchoredPosition = NoIconPosition;
 
-        int diff = (int)data.ability.GetOptionValue(data.option);
+        int setVal = (int)data.ability.GetOptionValue(data.option);
 
-        textValue.text = string.Format("+{0} Set",diff);
+        textValue.text = string.Format("+{0} Set",setVal);
     }
 
     void CreateContentsDefaultOption()
