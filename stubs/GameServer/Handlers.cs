@@ -655,7 +655,7 @@ namespace GameServer
                 return null;
             }
             fmDataItem itemRow = Table.Find<fmDataItem>(row.m_nItemCode);
-            rdItem it = NewItem(itemRow, row.m_eAddItemGrade > 0 ? (eGrade)(int)row.m_eAddItemGrade : itemRow.m_eGrade);
+            rdItem it = NewItem(itemRow, row.m_eAddItemGrade > 0 ? (eGrade)row.m_eAddItemGrade : itemRow.m_eGrade);
             AddItem(l, it);
             Broadcast(l, it);
             return it;

@@ -138,7 +138,7 @@ namespace GameServer
                 it.BaseOpt.Add(new rdOption() { Kind = (eOption)row.m_nArrOptions[i], Value = row.m_fArrValues[i] });
 
             List<eOption> kinds = new List<eOption>();
-            if ((int)grade >= (int)eGrade.Epic)
+            if (grade >= eGrade.Epic)
                 kinds.Add(Pick(EpicPool));
             while (kinds.Count < Math.Min((int)grade, 4))
             {
@@ -163,7 +163,7 @@ namespace GameServer
         /// </summary>
         float Roll(rdItem it, eOption kind)
         {
-            bool beyond = (int)it.Beyond >= (int)eBeyond.ANCIENT;
+            bool beyond = it.Beyond >= eBeyond.ANCIENT;
             int min = (int)Formula.theOptRangeDisplayer.GetValue(it.Lv, kind, Formula.eMinMax.MIN, beyond);
             int max = (int)Formula.theOptRangeDisplayer.GetValue(it.Lv, kind, Formula.eMinMax.MAX, beyond);
             return rnd.Next(min, max + 1);

@@ -331,7 +331,7 @@ namespace GameServer
         /// </summary>
         void Broadcast(Lord lord, rdItem item)
         {
-            if ((int)item.Grade < (int)eGrade.Epic)
+            if (item.Grade < eGrade.Epic)
                 return;
             foreach (Conn c in conns)
             {
